@@ -9,7 +9,7 @@ public class AssetBundleManager
 	/// Keys are stored lower-case, so "Level1" and "level1" share one cached entry. The URL still
 	/// uses the key as given.
 	/// </summary>
-	public static WWW GetAssetBundle(string key, bool isOnline)
+	public static WWW GetAssetBundle(string key, bool isOnline = true)
 	{
         string lcKey = key.ToLower();
 		if (AssetBundleWwws.ContainsKey(lcKey.ToLower()))

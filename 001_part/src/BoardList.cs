@@ -205,7 +205,7 @@ public class BoardList : NorvitiaPanel {
 	private void SetupListsCode(SpawnPool pool, int count, string path, bool isDailyExclusive, bool increaseCounter) {
 		NorvitiaSave save = new NorvitiaSave();
 		
-		tk2dFontData fontData = (Globals.GameLanguage == Globals.LANGUAGE.English) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
+		tk2dFontData fontData = (Globals.GameLanguage == Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
 		
 		// Today's exclusive index rotates by day of year. Day 125 gives index 125 % 60 = 5, which
 		// is the file "daily-006".
@@ -261,7 +261,7 @@ public class BoardList : NorvitiaPanel {
 	}
 
 	public void SetFont() {
-		tk2dFontData fontData = (Globals.GameLanguage == Globals.LANGUAGE.English) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
+		tk2dFontData fontData = (Globals.GameLanguage == Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
 		foreach (tk2dTextMesh label in this.LabelButtons) {
 			if (label == null) {
 				continue;
@@ -416,7 +416,7 @@ public class BoardList : NorvitiaPanel {
 			}
 		}
 		
-		tk2dFontData fontData = (Globals.GameLanguage == Globals.LANGUAGE.English) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
+		tk2dFontData fontData = (Globals.GameLanguage == Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH) ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
 		
 		// spawn sorted boards
 		float theY = 0.0f;

@@ -43,7 +43,7 @@ public class FinishedBehaviour : MonoBehaviour {
 	}
 	
 	public void SetFont() {
-		tk2dFontData FontType = Globals.GameLanguage==Country.ENGLAND ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
+		tk2dFontData FontType = Globals.GameLanguage==Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH ? SceneMain.Instance.FontNormal : SceneMain.Instance.FontNormal26;
 		for (int i=0; i<LabelButtons.Length; i++) {
 			if (LabelButtons[i]==null) continue;
 			if (LabelButtons[i].font!=FontType) {

@@ -44,7 +44,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 	// Methods
 	// ===========================================================	
 	
-	public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel, string textInput, Action<MSGBOX_RESULT> doOnComplete)
+	public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel, string textInput = "", Action<MSGBOX_RESULT> doOnComplete = null)
 	{
 		IsActive = true;
 		MsgBoxType = theType;
@@ -258,7 +258,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 			// again; 20 or more unlocks the bonus boards.
 			if (total.TotalSeconds >= RATE_WAIT_TIME) {
 				Globals.TheOptions.DidRate = true;
-				SceneMain.Instance.TheBoardList.AddRateBoards();
+				SceneMain.Instance.TheBoardList.AddRateBoards(true);
 				
 				Globals.TheSavegame.Save();
 				

@@ -92,10 +92,23 @@ public class NorvitiaPlatform
 
 	void InitIOS()
 	{
+		if (Globals.TheSceneLoad.PrefabPlatformiOS != null)
+		{
+			GameObject go = Object.Instantiate(Globals.TheSceneLoad.PrefabPlatformiOS) as GameObject;
+			this.platformBehaviour = go.GetComponent<PlatformIosBehaviour>();
+		}
 	}
 
 	void InitAndroid()
 	{
+		GameObject prefab = platformType == PlatformType.GooglePlay ? Globals.TheSceneLoad.PrefabPlatformGooglePlay
+			: platformType == PlatformType.Amazon ? Globals.TheSceneLoad.PrefabPlatformAmazon
+			: platformType == PlatformType.Samsung ? Globals.TheSceneLoad.PrefabPlatformSamsung : Globals.TheSceneLoad.PrefabPlatformNook;
+		if (prefab != null)
+		{
+			GameObject go = Object.Instantiate(prefab) as GameObject;
+			this.platformBehaviour = go.GetComponent<NorvitiaPlatformMonobehaviour>();
+		}
 	}
 
 	/// <summary>

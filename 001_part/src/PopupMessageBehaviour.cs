@@ -46,7 +46,7 @@ public class PopupMessageBehaviour : NorvitiaMonoBehaviour
 			CheckWaitNextMessage ();
 	}
 	
-	public void Show(string message, string spriteIcon, bool rotateIcon, bool waitUntilNextMessage, Goal goal)
+	public void Show(string message, string spriteIcon, bool rotateIcon, bool waitUntilNextMessage, Goal goal = null)
 	{
 		SceneMain.Instance.TransformPanelPopupMessage.gameObject.SetActive(true);
 		

@@ -176,7 +176,7 @@ public class SceneMain : MonoBehaviour
             {
                 if (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.Amazon
                     || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.GooglePlay
-                    || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.Generic
+                    || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.iOS
                     || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.WindowsPhone
                     || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.WindowsStore)
                 {
@@ -295,7 +295,7 @@ public class SceneMain : MonoBehaviour
 
             TheStartupBehaviour.ShowTutorialMessage();
         }
-        else if (TheBoard.BoardState == Board.BOARD_STATE.MENU)
+        else if (TheBoard.BoardState == Board.BOARD_STATE.NONE)
         {
             TheStartupBehaviour.Setup();
             TransformPanelRightStartup.gameObject.SetActive(true);
@@ -356,7 +356,7 @@ public class SceneMain : MonoBehaviour
         }
 
         if (
-            NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.Generic
+            NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.iOS
             || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.Amazon
             || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.GooglePlay
             || NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore
@@ -481,12 +481,12 @@ public class SceneMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the banner without setting CanShowBannerAds. The Generic and WindowsPhone platforms
+    /// Shows the banner without setting CanShowBannerAds. The iOS and WindowsPhone platforms
     /// are skipped.
     /// </summary>
     public void AfterFullscreenAd()
     {
-        if (NorvitiaPlatform.platformType != NorvitiaPlatform.PlatformType.Generic
+        if (NorvitiaPlatform.platformType != NorvitiaPlatform.PlatformType.iOS
             && NorvitiaPlatform.platformType != NorvitiaPlatform.PlatformType.WindowsPhone
             && !Instance.CreatedBannerAd)
         {

@@ -22,6 +22,8 @@ public class TweenItem
 
 	public Vector3 positionTarget = Vector3.zero;
 
+	public TweenItem() {}
+
 	public TweenItem(float theDuration, GoTweenConfig theTweenConfig)
 	{
 		duration = theDuration;

@@ -20,6 +20,16 @@ public class TwitterMacThreadingHelper : MonoBehaviour
 	}
 
 
+	public void disableIfEmpty()
+	{
+		lock( _actionQueue )
+		{
+			if( _actionQueue.Count == 0 )
+				enabled = false;
+		}
+	}
+
+
 	void Update()
 	{
 		// Actions run while the lock is held, so an action that queues another action inside
