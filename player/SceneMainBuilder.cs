@@ -31,7 +31,6 @@ public static partial class SceneMainBuilder
 		tk2dCamera tk2dCam = goCamera.AddComponent<tk2dCamera>();
 		anchor = Go("Anchor", goCamera.transform, 0f, 0f, 100f).transform;
 
-		Add<tk2dUIManager>("tk2dUIManager", null).UICamera = camera;
 		Add<tk2dUIAudioManager>("tk2dUIAudioManager", null).gameObject.AddComponent<AudioSource>();
 		Add<SpawnPool>("PoolMain", null).poolName = "PoolMain";
 
@@ -48,6 +47,9 @@ public static partial class SceneMainBuilder
 		main.SpriteCollectionMain = MainCollection();
 
 		BuildBoard();
+		// Updated after the gesture recognisers and the board, so a tap that the board passes on
+		// (the menu and hint buttons) reaches the board before the button's click acts.
+		Add<tk2dUIManager>("tk2dUIManager", null).UICamera = camera;
 		BuildHud();
 		BuildSound();
 		BuildTutorial();
