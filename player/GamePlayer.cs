@@ -21,6 +21,9 @@ public static class GamePlayer
 		NorvitiaPlatform.platformType = (NorvitiaPlatform.PlatformType)Enum.Parse(typeof(NorvitiaPlatform.PlatformType), platform, true);
 		if (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore)
 			Application.SetPlatform(RuntimePlatform.OSXPlayer);
+		// The Graph answers come from the servers stand-in, through HTTP_PROXY.
+		Prime31.Facebook.GraphUrl = "http://graph.facebook.example/";
+		SocialPluginHost.Install();
 		EngineHost.RegisterScene("SceneLoad", SceneLoadBuilder.Build);
 		EngineHost.RegisterScene("SceneMain", SceneMainBuilder.Build);
 		Screen.SetSize(1024, 768);
@@ -37,6 +40,7 @@ public static class GamePlayer
 
 	public static void Step()
 	{
+		SocialPluginHost.Pump();
 		EngineHost.Step(FRAME);
 	}
 

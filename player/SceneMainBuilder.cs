@@ -7,9 +7,9 @@ using V = GuiAnchor.AnchorVertical;
 /// <summary>
 /// SceneMain as Unity would load it: the camera, the UI managers, the pool, SceneMain with its
 /// gesture recognisers, the board with its undo list, the HUD, sound and music, the tutorial, every
-/// panel and the prefabs the scripts spawn, and the network and error-report singletons unless an
-/// earlier scene left them (they outlive their scene). Panels sit under the camera's anchor (the screen centre),
-/// nearer the camera the higher they stack.
+/// panel, the prefabs the scripts spawn, and the network and error-report singletons unless an
+/// earlier scene left them (they outlive their scene). Panels sit under the camera's anchor (the
+/// screen centre), nearer the camera the higher they stack.
 /// </summary>
 public static partial class SceneMainBuilder
 {
@@ -188,7 +188,7 @@ public static partial class SceneMainBuilder
 		shadow.color = Color.black;
 	}
 
-	/// <summary>The platform's social backend with the friend row prefab; builds without friends have none.</summary>
+	/// <summary>The platform's social backend (kept across loads) with the friend row prefab; builds without friends have none.</summary>
 	static void BuildFacebook()
 	{
 		Type type = null;
@@ -203,7 +203,7 @@ public static partial class SceneMainBuilder
 			case NorvitiaPlatform.PlatformType.WindowsStore: type = typeof(FacebookBehaviourWindowsStore); break;
 			case NorvitiaPlatform.PlatformType.WindowsPhone: type = typeof(FacebookBehaviourWindowsPhone); break;
 		}
-		if (type == null)
+		if (type == null || FacebookBehaviour.Instance != null)
 			return;
 		FacebookBehaviour facebook = (FacebookBehaviour)Go("FacebookBehaviour", null).AddComponent(type);
 

@@ -200,7 +200,6 @@ public static partial class SceneMainBuilder
 			item.IsPremium = i == 4 || i == 5;
 			item.IsAssetBundle = i >= 6;
 			item.uiItem = Item(b, 100f, 75f);
-			Sliced("Picture", b.transform, 0f, 0f, 0.2f, 96f, 72f, Color.white);
 			item.SpriteSelected = Sliced("Selected", b.transform, 0f, 0f, 0.3f, 104f, 79f, BoardList.COLOR_ACTIVE);
 			item.SpriteDownload = Sprite("Download", b.transform, 30f, -20f, "download");
 			item.SpriteLock = Sprite("Lock", b.transform, 30f, -20f, "lock");
@@ -214,7 +213,6 @@ public static partial class SceneMainBuilder
 			TilesetItem item = b.AddComponent<TilesetItem>();
 			item.Tileset = Tilesets[i];
 			item.uiItem = Item(b, 100f, 60f);
-			Sliced("Picture", b.transform, 0f, 0f, 0.2f, 96f, 56f, Color.white);
 			item.SpriteSelected = Sliced("Selected", b.transform, 0f, 0f, 0.3f, 104f, 64f, BoardList.COLOR_ACTIVE);
 		}
 
@@ -276,7 +274,6 @@ public static partial class SceneMainBuilder
 		upgrade.LabelButtons = new[] { buy.label, restore.label, checkOut.label, cont.label };
 
 		upgrade.PanelWaiting = Go("PanelWaiting", t, 0f, 0f, -1f, false);
-		ScreenSprite("Black", upgrade.PanelWaiting.transform, 0.5f, new Color(0f, 0f, 0f, 0.5f), SceneMain.LEFT_MENU_WIDTH, RIGHT_X);
 		upgrade.SpriteWaiting = Sprite("SpriteWaiting", upgrade.PanelWaiting.transform, RIGHT_X, 40f, "progress");
 		upgrade.TransformSpriteWaiting = upgrade.SpriteWaiting.transform;
 		upgrade.LabelWaiting = Label("LabelWaiting", upgrade.PanelWaiting.transform, RIGHT_X, -20f);
@@ -369,7 +366,6 @@ public static partial class SceneMainBuilder
 		main.TransformPanelNoMoreMatches = go.transform;
 		GameObject box = Go("Box", go.transform);
 		Anchor(box, H.Center, V.Lower, 0f, 70f);
-		Sliced("Background", box.transform, 0f, 0f, 1f, 420f, 110f, PanelColor);
 		Label("Label", box.transform, 0f, 25f, "no more matches");
 		Button("NoMoreMatches.ButtonShuffle", box.transform, -90f, -25f, mainGo, "ButtonShuffle", "shuffle");
 		Button("NoMoreMatches.ButtonRestart", box.transform, 90f, -25f, mainGo, "ButtonRestart", "restart");
@@ -383,7 +379,6 @@ public static partial class SceneMainBuilder
 		main.TheFinishedBehaviour = finished;
 		Transform w = Go("Window", go.transform).transform;
 		main.TransformPanelFinishedWindow = w;
-		Sliced("Background", w, 0f, 0f, 1f, 560f, 380f, PanelColor);
 		Label("LabelTitle", w, 0f, 150f, "board finished");
 		finished.StarCompleted1 = Sprite("Star1", w, -150f, 80f, "star-list-on");
 		finished.StarCompleted2 = Sprite("Star2", w, 0f, 80f, "star-list-on");
@@ -407,8 +402,6 @@ public static partial class SceneMainBuilder
 		stars.StarAudioSource = go.AddComponent<AudioSource>();
 		GameObject box = Go("Box", go.transform);
 		Anchor(box, H.Right, V.Upper, -90f, -80f);
-		Sliced("Background", box.transform, 0f, 0f, 1f, 140f, 50f, PanelColor);
-		Sprite("Star", box.transform, -40f, 0f, "star-list-on");
 		stars.LabelStars = Label("LabelStars", box.transform, 20f, 0f);
 	}
 
@@ -421,7 +414,6 @@ public static partial class SceneMainBuilder
 		main.ThePopupMessageBehaviour = popup;
 		GameObject box = Go("Box", go.transform);
 		Anchor(box, H.Center, V.Upper, 0f, -60f);
-		Sliced("Background", box.transform, 0f, 0f, 1f, 560f, 90f, PanelColor);
 		popup.TransformIcon = Go("Icon", box.transform, -230f, 0f).transform;
 		popup.SpriteIcon = Sprite("SpriteIcon", popup.TransformIcon, 0f, 0f, "info");
 		popup.LabelMessage = Label("LabelMessage", box.transform, 30f, 0f);
@@ -433,7 +425,6 @@ public static partial class SceneMainBuilder
 		main.ThePopupProgressBehaviour = progress;
 		box = Go("Box", go.transform);
 		Anchor(box, H.Center, V.Upper, 0f, -160f);
-		Sliced("Background", box.transform, 0f, 0f, 1f, 460f, 90f, PanelColor);
 		progress.LabelMessage = Label("LabelMessage", box.transform, 0f, 20f);
 		progress.Scrollbar = Scrollbar("Scrollbar", box.transform, -200f, -20f, 400f, false);
 	}
@@ -450,7 +441,6 @@ public static partial class SceneMainBuilder
 
 		Transform w = Go("Window", go.transform).transform;
 		box.TransformWindow = w;
-		Sliced("Background", w, 0f, 0f, 1f, 640f, 320f, PanelColor);
 		box.LabelMessage = Label("LabelMessage", w, 0f, 70f);
 		box.LabelMessage.wordWrapWidth = 600;
 		UiButton confirm = Button("ButtonConfirm", w, -110f, -110f, go, "ButtonConfirm");
@@ -475,7 +465,6 @@ public static partial class SceneMainBuilder
 		box.TextInput = input;
 		input.uiItem = Item(box.GoTextInput, 440f, 44f);
 		input.maxCharacterLength = 40;
-		Sliced("Field", box.GoTextInput.transform, 0f, 0f, 0.2f, 440f, 44f, Color.white);
 		input.inputLabel = Label("LabelInput", box.GoTextInput.transform, -210f, 0f);
 		input.inputLabel.anchor = tk2dBaseSprite.Anchor.MiddleLeft;
 		box.LabelTextCursor = Label("LabelTextCursor", box.GoTextInput.transform, -210f, 0f, null, "|");
