@@ -29,11 +29,12 @@ public static class GamePlayer
 		Screen.SetSize(1024, 768);
 	}
 
-	/// <summary>Loads SceneLoad and runs frames until SceneMain has started.</summary>
+	/// <summary>Loads SceneLoad and runs frames until SceneMain has started or SceneLoad draws (the portal build's logos).</summary>
 	public static void Start()
 	{
 		EngineHost.LoadScene("SceneLoad");
-		for (int i = 0; i < 300 && (Application.loadedLevelName != "SceneMain" || SceneMain.Instance == null); i++)
+		GUI.LastDrawn.Clear();
+		for (int i = 0; i < 300 && (Application.loadedLevelName != "SceneMain" || SceneMain.Instance == null) && GUI.LastDrawn.Count == 0; i++)
 			Step();
 		Wait(0.5f);
 	}
@@ -74,6 +75,7 @@ public static class GamePlayer
 				case "quit": EngineHost.Quit(); Step(); return HasQuit ? "quit" : "quit cancelled";
 				case "resize": Screen.SetSize(int.Parse(w[1]), int.Parse(w[2])); Step(); break;
 				case "show": return Show();
+				case "page": return Page(w[1], w[2], string.Join(" ", w.Skip(3)));
 				default: return "unknown command: " + w[0];
 			}
 		}
@@ -107,6 +109,17 @@ public static class GamePlayer
 			GUILayout.Press(name);
 		else
 			return "no button " + name;
+		Step();
+		return string.Empty;
+	}
+
+	/// <summary>The web page's SendMessage(object, method, argument) to the game.</summary>
+	static string Page(string name, string method, string arg)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+			return "no object " + name;
+		go.SendMessage(method, arg);
 		Step();
 		return string.Empty;
 	}
@@ -160,6 +173,8 @@ public static class GamePlayer
 		sb.AppendLine("scene: " + Application.loadedLevelName);
 		sb.AppendLine("panels: " + string.Join(", ", live.Where(g => g.GetComponent<NorvitiaPanel>() != null && g.GetComponent<NorvitiaPanel>().IsActive).Select(g => g.name)));
 		sb.AppendLine("buttons: " + string.Join(", ", live.Where(g => g.GetComponent<tk2dUIItem>() != null).Select(g => g.name).Concat(GUILayout.LastButtons)));
+		if (GUI.LastDrawn.Count > 0)
+			sb.AppendLine("drawn: " + string.Join("; ", GUI.LastDrawn));
 		foreach (GameObject g in live)
 		{
 			tk2dTextMesh label = g.GetComponent<tk2dTextMesh>();

@@ -21,6 +21,8 @@ public static class Program
 			Environment.SetEnvironmentVariable("HTTP_PROXY", servers.ProxyUrl);
 
 		GamePlayer.Setup(platform);
+		if (offline)
+			UnityEngine.Application.SetInternetReachability(UnityEngine.NetworkReachability.NotReachable);
 		GamePlayer.Start();
 
 		string line;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// SceneLoad as Unity would load it: the camera with its tk2d camera and anchor, the loading sprite
-/// prefab, the HD asset download manager and one prefab for each platform's behaviour.
+/// prefab, the HD asset download manager and one prefab for each platform's behaviour (the Mac one with the iCloud listener).
 /// </summary>
 public static class SceneLoadBuilder
 {
@@ -45,6 +45,8 @@ public static class SceneLoadBuilder
 		load.PrefabPlatformiOS = Platform<PlatformIosBehaviour>();
 		load.PrefabPlatformNook = Platform<PlatformNookBehaviour>();
 		load.PrefabPlatformMacAppStore = Platform<PlatformMacAppStoreBehaviour>();
+		// The iCloud listener rides on the Mac platform object, which outlives SceneLoad.
+		load.PrefabPlatformMacAppStore.AddComponent<NorvitiaiCloudEvents>();
 		load.PrefabPlatformKongregate = Platform<PlatformKongregateBehaviour>();
 		load.PrefabPlatformChromeWebStore = Platform<PlatformChromeWebStoreBehaviour>();
 		load.PrefabPlatformBlackberry = Platform<PlatformBlackberryBehaviour>();

@@ -55,6 +55,9 @@ public static partial class SceneMainBuilder
 		BuildTutorial();
 		BuildPanels();
 		BuildFacebook();
+		// The Mac social plug-in's own GUI and event listener, as its demo scene has them.
+		if (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore)
+			Add<SocialNetworkingMacGUIManager>("SocialNetworkingMac", null).gameObject.AddComponent<SocialNetworkingMacEventListener>();
 		if (NorvitiaNetwork.Instance == null)
 			Go("NorvitiaNetwork", null).AddComponent<NorvitiaNetwork>();
 		if (NorvitiaExceptionHandler.Instance == null)

@@ -56,7 +56,7 @@ public class Tutorial : MonoBehaviour
 
 	/// <summary>
 	/// Matches the player must make before the current stage advances; reset to 2 each time the
-	/// match stage starts.
+	/// match or the last stage starts.
 	/// </summary>
 	private int MatchesLeft = 2;
 
@@ -325,6 +325,7 @@ public class Tutorial : MonoBehaviour
 	{
 		TutorialMatchMessage = false;
 		TutorialLastMessage = true;
+		MatchesLeft = 2;
 		LabelTutorialMessage.text = Globals.TextManager.GetText("tutorial last");
 		LabelTutorialMessage.maxChars = LabelTutorialMessage.text.Length;
 		LabelTutorialMessageShadow.text = LabelTutorialMessage.text;

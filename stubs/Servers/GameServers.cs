@@ -166,7 +166,7 @@ public class GameServers
 	// Facebook's Graph API as the Prime31 stand-in calls it: fql?q=SELECT <columns> FROM user WHERE <conditions joined by
 	// AND> with an access token, answered {"data":[rows]} from graph.json (its user table, friend pairs, and "me");
 	// a condition is <column> = <value|me()> or <column> IN (SELECT uid2 FROM friend WHERE uid1 = <value|me()>).
-	// <uid>/picture is a 50x50 PNG in the user's own colour.
+	// <uid>/picture is a 50x50 PNG in the user's own colour; me/friends is {"data":[{name, id}]} of me's friends.
 	static object Graph(Uri url, Dictionary<string, string> form)
 	{
 		JsonObject graph = (JsonObject)JsonNode.Parse(ReadData("graph.json"));
@@ -174,13 +174,16 @@ public class GameServers
 		Match picture = Regex.Match(url.AbsolutePath, @"^/(\d+)/picture$");
 		if (picture.Success)
 			return users.Any(u => u["uid"].ToString() == picture.Groups[1].Value) ? Png(picture.Groups[1].Value) : null;
-		if (url.AbsolutePath != "/fql")
+		if (url.AbsolutePath != "/fql" && url.AbsolutePath != "/me/friends")
 			return null;
 		Dictionary<string, string> query = ParseForm(url.Query.TrimStart('?'));
 		foreach (KeyValuePair<string, string> field in form)
 			query[field.Key] = field.Value;
 		if (query.GetValueOrDefault("access_token", "").Length == 0)
 			return GraphError(2500, "An active access token must be used to query information about the current user.");
+		if (url.AbsolutePath == "/me/friends")
+			return Text("200 OK", new JsonObject { ["data"] = new JsonArray(users.Where(u => FriendsOf(graph, graph["me"].ToString()).Contains(u["uid"].ToString()))
+				.Select(u => (JsonNode)new JsonObject { ["name"] = (u["first_name"] + " " + u["middle_name"]).Trim(), ["id"] = u["uid"].ToString() }).ToArray()) }.ToJsonString(), "application/json");
 		Match m = Regex.Match(query.GetValueOrDefault("q", ""), @"^\s*SELECT\s+(.+?)\s+FROM\s+user\s+WHERE\s+(.+?)\s*$", RegexOptions.IgnoreCase);
 		if (!m.Success)
 			return GraphError(601, "Parser error: expected SELECT ... FROM user WHERE ...");
@@ -199,8 +202,7 @@ public class GameServers
 			else if (among.Success)
 			{
 				string of = value(among.Groups[2].Value);
-				HashSet<string> friends = graph["friends"].AsArray().Select(p => p.AsArray()).Where(p => p.Any(x => x.ToString() == of))
-					.Select(p => p.First(x => x.ToString() != of).ToString()).ToHashSet();
+				HashSet<string> friends = FriendsOf(graph, of);
 				conditions.Add(u => friends.Contains(u[among.Groups[1].Value]?.ToString()));
 			}
 			else
@@ -215,6 +217,12 @@ public class GameServers
 			rows.Add(row);
 		}
 		return Text("200 OK", new JsonObject { ["data"] = rows }.ToJsonString(), "application/json");
+	}
+
+	static HashSet<string> FriendsOf(JsonObject graph, string of)
+	{
+		return graph["friends"].AsArray().Select(p => p.AsArray()).Where(p => p.Any(x => x.ToString() == of))
+			.Select(p => p.First(x => x.ToString() != of).ToString()).ToHashSet();
 	}
 
 	static Reply GraphError(int code, string message)

@@ -1,5 +1,6 @@
 // Stand-in for Prime31's iCloud plug-in (P31Prefs, iCloudBinding, iCloudManager): not Prime31 nor iCloud; the key-value store is a JSON file of its own under EngineHost.DataFolder.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -50,7 +51,10 @@ public static class iCloudBinding
 		File.WriteAllText(path, Json.encode(file));
 	}
 
-	// Raises keyValueStoreDidChangeEvent, on a later frame, with the keys another writer changed since this process last read or wrote them.
+	static bool watching;
+
+	// Raises keyValueStoreDidChangeEvent, on a later frame, with the keys another writer changed since this process last read or wrote them;
+	// from the first call on, such changes also come by themselves (looked for each second), as the cloud pushes them.
 	public static void synchronize()
 	{
 		var old = values;
@@ -59,6 +63,20 @@ public static class iCloudBinding
 		known = file;
 		if (changed.Count > 0)
 			iCloudManager.keyValueStoreDidChange(changed);
+		if (!watching)
+		{
+			watching = true;
+			StandInEvents.Run(watch());
+		}
+	}
+
+	static IEnumerator watch()
+	{
+		while (true)
+		{
+			yield return new WaitForSeconds(1f);
+			synchronize();
+		}
 	}
 }
 

@@ -40,14 +40,17 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.LoadLater(name); }
 		public static void Quit() { EngineHost.Quit(); }
 		public static void CancelQuit() { EngineHost.quitCancelled = true; }
-		public static void OpenURL(string url) { OpenedURLs.Add(url); }
+		public static void OpenURL(string url) { OpenedURLs.Add(url); Console.WriteLine("OpenURL: " + url); }
 		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
-		public static void ExternalEval(string script) { ExternalCalls.Add(script); }
+		public static void ExternalEval(string script) { ToPage(script); }
 
 		public static void ExternalCall(string functionName, params object[] args)
 		{
-			ExternalCalls.Add(functionName + "(" + string.Join(", ", Array.ConvertAll(args, a => Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
+			ToPage(functionName + "(" + string.Join(", ", Array.ConvertAll(args, a => Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
 		}
+
+		// A call to the web page is kept and shown on standard output, as an opened address is.
+		static void ToPage(string call) { ExternalCalls.Add(call); Console.WriteLine("page: " + call); }
 	}
 
 	public static class Debug
@@ -57,7 +60,15 @@ namespace UnityEngine
 		public static void Log(object message) { Write(message, LogType.Log, null); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning, null); }
 		public static void LogError(object message) { Write(message, LogType.Error, null); }
-		public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? ""); }
+		public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, ScriptFrames(exception.StackTrace ?? "")); }
+
+		// The frames down to the script's method, as Unity gives them: the reflective call that ran it (which differs from call to call) is left out.
+		static string ScriptFrames(string trace)
+		{
+			string[] lines = trace.Split('\n');
+			int n = Array.FindIndex(lines, l => l.Contains(" System.Reflection.") || l.Contains(" System.RuntimeMethodHandle.") || l.Contains(" InvokeStub_"));
+			return n < 0 ? trace : string.Join("\n", lines, 0, n);
+		}
 
 		static void Write(object message, LogType type, string stackTrace)
 		{

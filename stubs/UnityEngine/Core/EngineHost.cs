@@ -156,6 +156,7 @@ namespace UnityEngine
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
 			Input.Clear();
+			PlayerPrefs.prefs = null;
 			Application.OpenedURLs.Clear();
 			Application.ExternalCalls.Clear();
 			HasQuit = false;

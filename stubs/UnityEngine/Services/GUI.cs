@@ -1,12 +1,19 @@
-// Stand-in for the Unity engine's GUI, GUILayout, GUIContent and TextEditor: not Unity; nothing is drawn, the host presses buttons by text.
+// Stand-in for the Unity engine's GUI, GUILayout, GUIContent and TextEditor: not Unity; nothing is drawn (textures are listed), the host presses buttons by text.
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
 	public static class GUI
 	{
 		public static Color color = Color.white;
-		public static void DrawTexture(Rect position, Texture image) { }
+		/// <summary>Stand-in only: what the last OnGUI pass drew, a line a texture (its size, the screen rect, the colour's alpha).</summary>
+		public static readonly List<string> LastDrawn = new List<string>();
+
+		public static void DrawTexture(Rect position, Texture image)
+		{
+			LastDrawn.Add(string.Format(CultureInfo.InvariantCulture, "{0}x{1} at {2:0},{3:0} {4:0}x{5:0} alpha {6:0.00}", image.width, image.height, position.x, position.y, position.width, position.height, color.a));
+		}
 	}
 
 	public static class GUILayout
@@ -19,7 +26,7 @@ namespace UnityEngine
 		public static void Press(string text) { pressed.Add(text); }
 
 		// Called by EngineHost before each OnGUI pass.
-		internal static void BeginPass() { LastButtons.Clear(); }
+		internal static void BeginPass() { LastButtons.Clear(); GUI.LastDrawn.Clear(); }
 
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }

@@ -7,7 +7,8 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> prefs;
+		// Dropped by EngineHost.Reset, as a new process starts without it.
+		internal static Dictionary<string, object> prefs;
 		static string loadedFrom;
 
 		static Dictionary<string, object> Prefs

@@ -12,8 +12,8 @@ namespace UnityEngine
 {
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		// The default handler takes its proxy from HTTP_PROXY/HTTPS_PROXY/NO_PROXY, for any host.
-		static readonly HttpClient client = new HttpClient();
+		// The proxy is HTTP_PROXY/HTTPS_PROXY as they are at each request (the default handler reads them once a process).
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new EnvironmentProxy() });
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
 		volatile float loaded;
@@ -131,6 +131,14 @@ namespace UnityEngine
 		}
 
 		public void Dispose() { cancel.Cancel(); }
+
+		sealed class EnvironmentProxy : System.Net.IWebProxy
+		{
+			public System.Net.ICredentials Credentials { get; set; }
+			static string For(Uri uri) { return Environment.GetEnvironmentVariable(uri.Scheme == "https" ? "HTTPS_PROXY" : "HTTP_PROXY"); }
+			public Uri GetProxy(Uri destination) { return new Uri(For(destination)); }
+			public bool IsBypassed(Uri host) { return string.IsNullOrEmpty(For(host)); }
+		}
 	}
 
 	public class WWWForm
