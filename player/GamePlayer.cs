@@ -179,7 +179,7 @@ public static class GamePlayer
 		{
 			tk2dTextMesh label = g.GetComponent<tk2dTextMesh>();
 			if (label != null && !string.IsNullOrEmpty(label.DisplayText))
-				sb.AppendLine("label " + g.name + ": " + label.DisplayText.Replace("\n", " / "));
+				sb.AppendLine("label " + g.name + ": " + label.DisplayText.Replace("\r", "").Replace("\n", " / "));
 		}
 		SceneMain main = SceneMain.Instance;
 		if (main != null && main.TheBoard != null)
