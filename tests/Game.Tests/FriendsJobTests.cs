@@ -39,17 +39,7 @@ public class FriendsJobTests
 		if (login)
 		{
 			GameSession.Play("click ButtonLogin");
-			Until(() => Rows().SequenceEqual(Listed) && OnServer(Ada)?.Score == Globals.TheOptions.StarsCount);
-		}
-	}
-
-	/// <summary>Runs game time until the condition holds, giving the real requests (servers stand-in) real time to answer.</summary>
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-		{
-			GameSession.Play("wait 0.1");
-			Thread.Sleep(5);
+			GameSession.Until(() => Rows().SequenceEqual(Listed) && OnServer(Ada)?.Score == Globals.TheOptions.StarsCount);
 		}
 	}
 
@@ -78,7 +68,7 @@ public class FriendsJobTests
 		{
 			act();
 			if (until != null)
-				Until(() => until(log.ToString()));
+				GameSession.Until(() => until(log.ToString()));
 		}
 		finally { Console.SetOut(console); }
 		return log.ToString();
@@ -91,7 +81,7 @@ public class FriendsJobTests
 		GameSession.Play("click ButtonLogin");
 		Assert.True(Panel.TransformSpriteWaiting.gameObject.activeSelf);
 
-		Until(() => Rows().SequenceEqual(Listed));
+		GameSession.Until(() => Rows().SequenceEqual(Listed));
 
 		Assert.Equal(Listed, Rows());
 		Assert.False(Panel.TransformSpriteWaiting.gameObject.activeSelf);
@@ -101,7 +91,7 @@ public class FriendsJobTests
 
 		const string sent = "label LabelMessage: Your invitation was sent.";
 		GameSession.Play("click InviteFriendItem");
-		Until(() => GameSession.Show().Contains(sent));
+		GameSession.Until(() => GameSession.Show().Contains(sent));
 		Assert.Contains(sent, GameSession.Show());
 	}
 
@@ -119,7 +109,7 @@ public class FriendsJobTests
 			GameSession.Play(pair.Select(t => "tile " + t.Layer + " " + t.Row + " " + t.Column).Concat(new[] { "wait 0.1" }).ToArray());
 		}
 
-		Until(() => Globals.TheOptions.StarsCount > 1 && OnServer(Ada).Score == Globals.TheOptions.StarsCount);
+		GameSession.Until(() => Globals.TheOptions.StarsCount > 1 && OnServer(Ada).Score == Globals.TheOptions.StarsCount);
 
 		Assert.Equal(Board.BOARD_STATE.COMPLETED, board.BoardState);
 		Assert.True(Globals.TheOptions.StarsCount > 1);
@@ -182,7 +172,7 @@ public class FriendsJobTests
 		Assert.Same(player, Friend(Ada));
 
 		GameSession.Play(Reopen);
-		Until(() => Fb.currentPlayer != player && Fb.friends.Contains(Fb.currentPlayer));
+		GameSession.Until(() => Fb.currentPlayer != player && Fb.friends.Contains(Fb.currentPlayer));
 
 		Assert.Equal(rows, Panel.ListFriendItems);
 		Assert.Equal(3, Fb.friends.Length);
@@ -233,7 +223,7 @@ public class FriendsJobTests
 		string[] raised = { "1. Ada 20", "2. Bram K. 7", "3. Cleo 5" };
 
 		GameSession.Play(Reopen);
-		Until(() => Rows().SequenceEqual(raised));
+		GameSession.Until(() => Rows().SequenceEqual(raised));
 
 		Assert.Equal(raised, Rows());
 		Assert.Equal(20, Globals.TheOptions.StarsCount);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +60,16 @@ public static class GameSession
 		foreach (string command in commands)
 			output = GamePlayer.Run(command);
 		return output;
+	}
+
+	/// <summary>Runs game time until done, giving the servers stand-in real time to answer.</summary>
+	public static void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+		{
+			Thread.Sleep(10);
+			GamePlayer.Run("wait 0.1");
+		}
 	}
 
 	public static string Show()

@@ -9,16 +9,6 @@ using Xunit;
 /// <summary>The jobs that reach the game's servers (the servers stand-in), and the rules they rest on.</summary>
 public class NetworkJobTests
 {
-	/// <summary>Runs game time until done, giving the requests real time to come back.</summary>
-	static void WaitFor(Func<bool> done)
-	{
-		for (int i = 0; i < 100 && !done(); i++)
-		{
-			Thread.Sleep(20);
-			GameSession.Play("wait 0.3");
-		}
-	}
-
 	static List<Dictionary<string, string>> Reports()
 	{
 		lock (GameSession.Servers.ErrorReports)
@@ -31,7 +21,7 @@ public class NetworkJobTests
 	public void OnlineOptionsReplaceTheDefaultsAndAreSaved()
 	{
 		GameSession.Start("MacAppStore", online: true);
-		WaitFor(() => OnlineOptions.showrating == 1);
+		GameSession.Until(() => OnlineOptions.showrating == 1);
 		Assert.Equal(1, OnlineOptions.showrating);
 		Assert.Equal(1, Globals.TheSavegame.save.GetInt("s.oo.showrating"));
 	}
@@ -53,7 +43,7 @@ public class NetworkJobTests
 		GameSession.Start("WindowsStore", online: true);
 		for (int i = 0; i < NorvitiaNetwork.PROMO_COUNT; i++)
 			GameSession.Play("pause", "resume");
-		WaitFor(() => Box.IsActive);
+		GameSession.Until(() => Box.IsActive);
 		Assert.Contains("New boards", Box.LabelMessage.text);
 		GameSession.Play("click ButtonConfirm");
 		Assert.Equal("http://www.norvitia.example/mahjongsolitaireepic/", Application.OpenedURLs.Last());
@@ -83,7 +73,7 @@ public class NetworkJobTests
 		int before = Reports().Count;
 		string page = "page PlatformKongregateBehaviour(Clone) OnKongregateAPILoaded nobody";
 		GameSession.Play(page, page);
-		WaitFor(() => Reports().Count > before);
+		GameSession.Until(() => Reports().Count > before);
 		Thread.Sleep(200);
 		Dictionary<string, string> report = Assert.Single(Reports().Skip(before));
 		Assert.StartsWith("FormatException", report["Error"]);
@@ -102,7 +92,7 @@ public class NetworkJobTests
 		for (int i = 0; i < 7; i++)
 			Debug.LogWarning("warning " + Math.Max(0, i - 1));
 		Debug.LogException(new InvalidOperationException("over the limit"));
-		WaitFor(() => Reports().Count >= before + NorvitiaExceptionHandler.LIMIT_CRASHES);
+		GameSession.Until(() => Reports().Count >= before + NorvitiaExceptionHandler.LIMIT_CRASHES);
 		GameSession.Play("wait 1");
 		Assert.Equal(new[] { "warning 0", "warning 1", "warning 2", "warning 3", "warning 4" }, Reports().Skip(before).Select(r => r["Error"]).OrderBy(e => e));
 	}
@@ -115,7 +105,7 @@ public class NetworkJobTests
 		GameSession.Start("MacAppStore", keepSave: true, online: true);
 		GameSession.Play("click ButtonContinue", "resize 1920 1080", "wait 1", "click ButtonOptions", "wait 1", "click ButtonDownloadHD", "click ButtonConfirm");
 		Assert.Contains("label LabelMessage: 1 / 1", GameSession.Show());
-		WaitFor(() => Box.IsActive);
+		GameSession.Until(() => Box.IsActive);
 		Assert.Equal(Globals.TextManager.GetText("FINISHED DOWNLOADING HD"), Box.LabelMessage.text);
 		GameSession.Start("MacAppStore", keepSave: true);
 		Assert.Equal("4x", tk2dSystem.CurrentPlatform);
@@ -126,14 +116,14 @@ public class NetworkJobTests
 	public void HdDownloadStopsAtAnError()
 	{
 		GameSession.Start(online: true);
-		WaitFor(() => OnlineOptions.showrating == 1);
+		GameSession.Until(() => OnlineOptions.showrating == 1);
 		OnlineOptions.assetbundleurl = "http://download.games.example/missing/";
 		string error = null;
 		AssetDownloadManager download = Globals.TheAssetDownloadManager;
 		download.OnDownloadError = e => error = e;
 		download.OnDownloadComplete = () => error = "completed";
 		download.Setup(false);
-		WaitFor(() => error != null);
+		GameSession.Until(() => error != null);
 		Assert.StartsWith("404", error);
 		Assert.Equal("2x", tk2dSystem.CurrentPlatform);
 	}

@@ -120,11 +120,7 @@ public class OptionsJobTests
 		Assert.Equal(Globals.TextManager.GetText("background ask download"), Message());
 		GameSession.Play("click ButtonConfirm", "wait 0.2");
 		Assert.Equal(Globals.TextManager.GetText("background downloading"), Message());
-		for (int i = 0; i < 100 && Main.IsDownloadingAssetBundleBackground; i++)
-		{
-			System.Threading.Thread.Sleep(50);
-			GameSession.Play("wait 0.1");
-		}
+		GameSession.Until(() => !Main.IsDownloadingAssetBundleBackground);
 		GameSession.Play("wait 3");
 		Assert.Equal(Globals.TextManager.GetText("background finished"), Message());
 		Assert.Equal("ScBackground-07", Globals.TheOptions.Background);

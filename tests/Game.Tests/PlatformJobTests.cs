@@ -127,6 +127,7 @@ public class PlatformJobTests
 	public void SixFinishedBoardsAskForARatingAndRatingUnlocksTheRateBoards()
 	{
 		GameSession.Start("MacAppStore", online: true);
+		GameSession.Until(() => OnlineOptions.showrating == 1);
 		FinishTutorial();
 		for (int i = 0; i < 5; i++)
 		{
