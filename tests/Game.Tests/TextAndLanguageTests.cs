@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +37,27 @@ public class TextAndLanguageTests
 			EngineHost.ResourcesFolder = oldFolder;
 			Resources.UnloadUnusedAssets();
 			Directory.Delete(folder, true);
+		}
+	}
+
+	[Fact]
+	public void EveryLanguageFileHoldsEveryTextTheGameAsksFor()
+	{
+		GameSession.Start();
+		HashSet<string> ids = new HashSet<string>(EngineHost.AllGameObjects.SelectMany(g => g.GetComponents<TextBehavior>()).Select(t => t.TextID));
+		ids.UnionWith(Globals.TheGoalManager.ListGoals.Select(g => "goal description " + g.TextID));
+		ids.UnionWith(new[] { "LANGUAGENAME", "Tap", "Click", "Pinch", "MouseWheel", "Swipe", "Drag" });
+		string root = Path.Combine(AppContext.BaseDirectory, "../../../../..");
+		foreach (string file in Directory.GetFiles(Path.Combine(root, "001_part/src")).Concat(Directory.GetFiles(Path.Combine(root, "002_part/src"))))
+			foreach (Match call in Regex.Matches(File.ReadAllText(file), "GetText\\(\"([^\"]+)\"\\s*[,)]"))
+				ids.Add(call.Groups[1].Value);
+
+		foreach (Globals.GAME_LANGUAGE_TYPE language in Enum.GetValues(typeof(Globals.GAME_LANGUAGE_TYPE)))
+		{
+			Globals.GameLanguage = language;
+			TextManager text = new TextManager();
+			text.Refresh();
+			Assert.Empty(ids.Where(id => text.GetText(id) == string.Empty).Select(id => language + ": " + id));
 		}
 	}
 
