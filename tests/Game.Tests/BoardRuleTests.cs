@@ -58,9 +58,9 @@ public class BoardRuleTests
 		Assert.Contains(live, t => t.Layer == 0 && Play.Locked(t, live.Where(o => o.Layer == 0).ToList()));
 		Assert.Contains(live, t => t.Layer == 0 && Play.Locked(t, live.Where(o => o.Layer == 1).ToList()));
 		AssertLocks();
-		Play.Match(Play.FreePair());
+		Play.Match();
 		AssertLocks();
-		Play.Match(Play.FreePair());
+		Play.Match();
 		AssertLocks();
 	}
 
@@ -131,7 +131,7 @@ public class BoardRuleTests
 			Play.Deal();
 			if (help != "")
 				GameSession.Play("click ButtonMenu", "wait 1", "click " + help, "wait 2.5", "click ButtonClose", "wait 1");
-			Play.Match(Play.FreePair());
+			Play.Match();
 			if (slow)
 				GameSession.Play("wait " + (B.StarTime + 1));
 			Play.PlayOut();
@@ -150,8 +150,8 @@ public class BoardRuleTests
 	public void ABoardInPlayComesBackWithItsUndoListAndTimeAfterAPauseAndAStart()
 	{
 		Play.OpenBoard("Item-001");
-		Play.Match(Play.FreePair());
-		Play.Match(Play.FreePair());
+		Play.Match();
+		Play.Match();
 		GameSession.Play("wait 3", "pause");
 		string before = Snapshot();
 		float time = B.BoardTime;
@@ -161,7 +161,7 @@ public class BoardRuleTests
 		Assert.Equal(before, Snapshot());
 		Assert.Equal(time, B.BoardTime, 0.05f);
 		Assert.All(Live, t => Assert.Equal(t.OriginalPosition, t.transform.localPosition));
-		Play.Match(Play.FreePair());
+		Play.Match();
 		Assert.Equal(3, B.UndoList.Count);
 	}
 }

@@ -100,18 +100,10 @@ public class FriendsJobTests
 	{
 		OpenFriends();
 		GameSession.Play("click ButtonClose", "click ButtonMenu", "click Menu.ButtonBoards", "wait 1", "click Item-002", "wait 3");
-		Board board = SceneMain.Instance.TheBoard;
-		for (int i = 0; i < 200 && board.BoardState == Board.BOARD_STATE.PLAYING; i++)
-		{
-			if (SceneMain.Instance.TransformPanelNoMoreMatches.gameObject.activeSelf)
-				GameSession.Play("click NoMoreMatches.ButtonShuffle", "wait 1");
-			Tile[] pair = board.BoardList.Where(t => t.State == Tile.TILE_STATE.OPEN).GroupBy(t => t.TileType).First(g => g.Count() > 1).Take(2).ToArray();
-			GameSession.Play(pair.Select(t => "tile " + t.Layer + " " + t.Row + " " + t.Column).Concat(new[] { "wait 0.1" }).ToArray());
-		}
+		Play.PlayOut();
 
 		GameSession.Until(() => Globals.TheOptions.StarsCount > 1 && OnServer(Ada).Score == Globals.TheOptions.StarsCount);
 
-		Assert.Equal(Board.BOARD_STATE.COMPLETED, board.BoardState);
 		Assert.True(Globals.TheOptions.StarsCount > 1);
 		Assert.Equal(Globals.TheOptions.StarsCount, OnServer(Ada).Score);
 	}

@@ -24,34 +24,6 @@ public class MenuJobTests
 		GameSession.Play("click Menu.ButtonBoards", "wait 1", "click Item-002", "wait 3");
 	}
 
-	internal static string At(Tile t) { return "tile " + t.Layer + " " + t.Row + " " + t.Column; }
-
-	static Tile[] FreePair()
-	{
-		return TheBoard.BoardList.Where(t => t.State == Tile.TILE_STATE.OPEN).GroupBy(t => t.TileType).Where(g => g.Count() > 1).Select(g => g.Take(2).ToArray()).FirstOrDefault();
-	}
-
-	internal static Tile[] Match()
-	{
-		Tile[] pair = FreePair();
-		GameSession.Play(At(pair[0]), At(pair[1]), "wait 0.1");
-		return pair;
-	}
-
-	/// <summary>Matches free pairs (shuffling when stuck, waiting out a new deal) until the board is finished.</summary>
-	internal static void FinishBoard()
-	{
-		for (int i = 0; i < 200 && TheBoard.BoardState == Board.BOARD_STATE.PLAYING; i++)
-			if (Main.TransformPanelNoMoreMatches.gameObject.activeSelf)
-				GameSession.Play("click NoMoreMatches.ButtonShuffle", "wait 1");
-			else if (FreePair() == null)
-				GameSession.Play("wait 1");
-			else
-				Match();
-		Assert.Equal(Board.BOARD_STATE.COMPLETED, TheBoard.BoardState);
-		GameSession.Play("wait 2");
-	}
-
 	/// <summary>The show lines of the tiles, with their types and states.</summary>
 	internal static string Tiles()
 	{
@@ -62,15 +34,15 @@ public class MenuJobTests
 	public void UndoTapOnAMiddlePairBringsItAndTheLaterPairsBackWithTheLocks()
 	{
 		OpenBoard();
-		Tile[] first = Match();
+		Tile[] first = Play.Match();
 		GameSession.Play("wait 2");
 		string before = Tiles();
-		Tile[] second = Match();
-		Match();
+		Tile[] second = Play.Match();
+		Play.Match();
 		GameSession.Play("wait 2");
 		Assert.Equal(3, TheBoard.UndoList.Count);
 
-		GameSession.Play(At(second[1]), "wait 2");
+		GameSession.Play(Play.At(second[1]), "wait 2");
 
 		Assert.Equal(new[] { first[0] }, TheBoard.UndoList.Select(u => u.TileA));
 		Assert.Equal(before, Tiles());
@@ -81,9 +53,9 @@ public class MenuJobTests
 	public void UndoToTheNewestPairReturnsOnlyItAndDraggingTheListScrollsItNotTheBoard()
 	{
 		OpenBoard();
-		Match();
-		Match();
-		Tile[] last = Match();
+		Play.Match();
+		Play.Match();
+		Tile[] last = Play.Match();
 		GameSession.Play("wait 2");
 		Vector3 boardAt = TheBoard.transform.localPosition;
 		Vector3 list = Main.CameraGame.WorldToScreenPoint(TheBoard.ColliderUndoList.transform.position);
@@ -92,7 +64,7 @@ public class MenuJobTests
 		Assert.True(TheBoard.TransformUndoList.localPosition.y <= TheBoard.UndoListPositionEndY);
 		Assert.Equal(boardAt, TheBoard.transform.localPosition);
 
-		GameSession.Play("wait 2", At(last[0]), "wait 2");
+		GameSession.Play("wait 2", Play.At(last[0]), "wait 2");
 		Assert.Equal(2, TheBoard.UndoList.Count);
 		Assert.All(last, t => Assert.NotEqual(Tile.TILE_STATE.MATCHED, t.State));
 	}
@@ -102,13 +74,13 @@ public class MenuJobTests
 	{
 		OpenBoard();
 		int tiles = TheBoard.NumTilesInBoard;
-		FinishBoard();
+		Play.PlayOut();
 		GameSession.Play("click Finished.ButtonRestart", "wait 3");
 		Assert.Contains("board: PLAYING standard/003, time 0.0", GameSession.Show());
 		Assert.Equal(tiles, TheBoard.BoardList.Count(t => t.State != Tile.TILE_STATE.MATCHED));
 		Assert.Empty(TheBoard.UndoList);
 
-		FinishBoard();
+		Play.PlayOut();
 		GameSession.Play("click Finished.ButtonNext", "wait 3");
 		Assert.Contains("board: PLAYING standard/004", GameSession.Show());
 	}
@@ -117,11 +89,11 @@ public class MenuJobTests
 	public void NextGoesOnInTheFullListWhenAFilteredListWasShown()
 	{
 		OpenBoard();
-		FinishBoard();
+		Play.PlayOut();
 		GameSession.Play("click ButtonMenu", "wait 1", "click Menu.ButtonBoards", "wait 1", "click ButtonListFinished", "wait 1");
 		Assert.Equal(new[] { "standard/003" }, Main.TheBoardList.ListCurrentBoardItems.Select(b => b.BoardFile));
 		GameSession.Play("click Item-000", "wait 3");
-		FinishBoard();
+		Play.PlayOut();
 		GameSession.Play("click Finished.ButtonNext", "wait 3");
 		Assert.Contains("board: PLAYING standard/004", GameSession.Show());
 		Assert.Equal(Board.LIST_TYPE.ALL, Main.TheBoardList.ListType);
@@ -153,7 +125,7 @@ public class MenuJobTests
 	public void FinishingABoardShowsGoalPopupsAddsTheirStarsAndTheGoalsListShowsProgress()
 	{
 		OpenBoard();
-		FinishBoard();
+		Play.PlayOut();
 		Assert.Contains("label LabelMessage: Goal completed!", GameSession.Show());
 		GameSession.Play("wait 60");
 		GoalManager goals = Globals.TheGoalManager;
@@ -172,7 +144,7 @@ public class MenuJobTests
 	public void StarsPanelCountsUpToTheNewTotal()
 	{
 		OpenBoard();
-		FinishBoard();
+		Play.PlayOut();
 		int shown = int.Parse(Main.TheStarsBehaviour.LabelStars.text);
 		Assert.True(shown < Globals.TheOptions.StarsCount);
 		GameSession.Play("wait 60");
@@ -271,7 +243,7 @@ public class MenuJobTests
 		Assert.Null(Main.CurrentLeftPanel);
 
 		OpenBoard();
-		Match();
+		Play.Match();
 		GameSession.Play("wait 2", "pause");
 		string tiles = Tiles();
 		GameSession.Start(keepSave: true);
@@ -282,7 +254,7 @@ public class MenuJobTests
 	public void ResizingTheWindowLaysTheScreenOutAgainAndKeepsTheBoard()
 	{
 		OpenBoard();
-		Match();
+		Play.Match();
 		GameSession.Play("wait 2", "click ButtonMenu", "wait 1");
 		string tiles = Tiles();
 		Vector3 menu = Main.GoButtonMenu.transform.position;

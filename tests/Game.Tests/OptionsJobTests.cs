@@ -84,7 +84,7 @@ public class OptionsJobTests
 	public void BackgroundFromResourcesAndTilesetSwitchedOnARunningBoard()
 	{
 		OpenBoard();
-		Match();
+		Play.Match();
 		string tiles = Tiles();
 		GameSession.Play("click ButtonMenu", "wait 1", "click ButtonOptions", "wait 1", "click ScBackground-03", "wait 1");
 		Assert.Equal("ScBackground-03", Main.SpriteBackground.CurrentSprite.name);
@@ -131,11 +131,11 @@ public class OptionsJobTests
 	public void QuitAndStartAgainBringsBackOptionsProgressGoalsAndTheBoardInPlay()
 	{
 		OpenBoard();
-		FinishBoard();
+		Play.PlayOut();
 		int best = Main.TheBoardList.ListAllBoardItems[2].CompletedTime;
 		GameSession.Play("click Finished.ButtonNext", "wait 3", "click ButtonMenu", "wait 1", "click ButtonOptions", "wait 1", "click CheckboxTime", "click ButtonOptions", "wait 1");
-		Match();
-		Match();
+		Play.Match();
+		Play.Match();
 		GameSession.Play("wait 3");
 		string tiles = Tiles();
 		float time = TheBoard.BoardTime;
@@ -161,7 +161,7 @@ public class OptionsJobTests
 	{
 		GameSession.Start();
 		GameSession.Play("click ButtonContinue", "wait 1", "click ButtonTutorialTouch", "wait 3");
-		Match();
+		Play.Match();
 		GameSession.Play("wait 2", "pause");
 		GameSession.Start(keepSave: true);
 		Assert.Equal(Board.BOARD_STATE.NONE, TheBoard.BoardState);
@@ -187,7 +187,7 @@ public class OptionsJobTests
 		List<AudioSource> used = new List<AudioSource>();
 		for (int i = 0; i < 3; i++)
 		{
-			Match();
+			Play.Match();
 			used.AddRange(Main.TheSoundCore.AudioSources.Where(s => s.isPlaying && !used.Contains(s)));
 		}
 		Assert.True(used.Count >= 6);

@@ -10,25 +10,10 @@ using Xunit;
 /// <summary>The store, cloud, rate, portal and Kongregate jobs, played through the player on their builds.</summary>
 public class PlatformJobTests
 {
-	static bool Shows(string id) { return GameSession.Show().Replace(" / ", " ").Contains(Globals.TextManager.GetText(id).Replace("\n", " ")); }
-
 	static void FinishTutorial()
 	{
 		GameSession.Play("click ButtonContinue", "wait 1", "click ButtonTutorialTouch", "wait 2");
-		FinishBoard();
-	}
-
-	static void FinishBoard()
-	{
-		Board board = SceneMain.Instance.TheBoard;
-		for (int i = 0; i < 20 && board.BoardState == Board.BOARD_STATE.PLAYING; i++)
-		{
-			List<Tile> open = board.MatchableList;
-			Tile a = open.First(t => open.Any(o => o != t && o.TileType == t.TileType));
-			Tile b = open.First(o => o != a && o.TileType == a.TileType);
-			GameSession.Play("tile " + a.Layer + " " + a.Row + " " + a.Column, "tile " + b.Layer + " " + b.Row + " " + b.Column, "wait 0.3");
-		}
-		GameSession.Play("wait 3");
+		Play.PlayOut();
 	}
 
 	[Fact]
@@ -51,7 +36,7 @@ public class PlatformJobTests
 		Assert.False(Globals.TheOptions.KulKar);
 		Assert.False(SceneMain.Instance.TheUpgradeBehaviour.attemptingPurchase);
 		GameSession.Play("click ButtonRestore", "wait 1");
-		Assert.True(Shows("restore none"));
+		Assert.True(Play.Shows("restore none"));
 		GameSession.Play("click ButtonOK");
 		StoreKitBinding.AnswerPaid = true;
 		try
@@ -84,7 +69,7 @@ public class PlatformJobTests
 		GameSession.Start("WindowsPhone", online: true);
 		GameSession.Play("click Upgrade.ButtonUpgrade", "wait 1");
 		Assert.False(Globals.TheOptions.KulKar);
-		Assert.True(Shows("purchase failed"));
+		Assert.True(Play.Shows("purchase failed"));
 	}
 
 	[Fact]
@@ -115,12 +100,12 @@ public class PlatformJobTests
 		WriteCloudSave(40);
 		GameSession.Play("wait 1.5");
 		Assert.Equal(40, Globals.TheOptions.StarsCount);
-		Assert.False(Shows("CLOUD SYNCED"));
+		Assert.False(Play.Shows("CLOUD SYNCED"));
 		GameSession.Play("pause", "resume");
 		WriteCloudSave(50);
 		GameSession.Play("wait 1.5");
 		Assert.Equal(50, Globals.TheOptions.StarsCount);
-		Assert.True(Shows("CLOUD SYNCED"));
+		Assert.True(Play.Shows("CLOUD SYNCED"));
 	}
 
 	[Fact]
@@ -132,7 +117,7 @@ public class PlatformJobTests
 		for (int i = 0; i < 5; i++)
 		{
 			GameSession.Play("click Finished.ButtonRestart", "wait 2");
-			FinishBoard();
+			Play.PlayOut();
 		}
 		GameSession.Play("click ButtonRateYes", "pause");
 		Assert.Equal(NorvitiaNetwork.ASKRATE_URL_MACAPPSTORE, Application.OpenedURLs.Last());

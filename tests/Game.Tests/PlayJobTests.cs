@@ -13,9 +13,17 @@ static class Play
 	/// <summary>Whether the screen shows the text of that ID (a wrapped label shows " / " for a line break).</summary>
 	public static bool Shows(string id) { return GameSession.Show().Replace(" / ", " ").Contains(": " + Globals.TextManager.GetText(id).Replace("\n", " ")); }
 
-	public static void Tap(Tile t) { GameSession.Play("tile " + t.Layer + " " + t.Row + " " + t.Column); }
+	public static string At(Tile t) { return "tile " + t.Layer + " " + t.Row + " " + t.Column; }
 
-	public static void Match(Tile[] pair) { Tap(pair[0]); Tap(pair[1]); }
+	public static void Tap(Tile t) { GameSession.Play(At(t)); }
+
+	/// <summary>Taps the pair (a free pair if none is given) and returns it.</summary>
+	public static Tile[] Match(Tile[] pair = null)
+	{
+		pair = pair ?? FreePair();
+		GameSession.Play(At(pair[0]), At(pair[1]), "wait 0.1");
+		return pair;
+	}
 
 	public static Tile[] FreePair()
 	{
@@ -49,6 +57,7 @@ static class Play
 			else
 				GameSession.Play("wait 1", "click NoMoreMatches.ButtonShuffle", "wait 2.5");
 		}
+		Assert.Equal(Board.BOARD_STATE.COMPLETED, Board.BoardState);
 		GameSession.Play("wait 2");
 	}
 
@@ -132,14 +141,14 @@ public class PlayJobTests
 		GameSession.Play("click ButtonContinue", "wait 1", "click ButtonTutorialTouch", "wait 2");
 		Assert.Contains("board: PLAYING standard/tutorial", GameSession.Show());
 		Assert.True(Play.Shows("tutorial match"));
-		Play.Match(Play.FreePair());
-		Play.Match(Play.FreePair());
+		Play.Match();
+		Play.Match();
 		GameSession.Play("wait 1.5");
 		Assert.True(Play.Shows("tutorial last"));
-		Play.Match(Play.FreePair());
+		Play.Match();
 		GameSession.Play("wait 1.5");
 		Assert.True(SceneMain.Instance.TheTutorial.IsActive);
-		Play.Match(Play.FreePair());
+		Play.Match();
 		GameSession.Play("wait 1.5");
 		Assert.False(SceneMain.Instance.TheTutorial.IsActive);
 		Assert.False(Play.Shows("tutorial last"));
@@ -168,7 +177,7 @@ public class PlayJobTests
 		GameSession.Play("click ButtonListUnfinished");
 		Assert.Equal(360, list.ListCurrentBoardItems.Count);
 		GameSession.Play("click ButtonListAll", "click Item-000", "wait 2.5");
-		Play.Match(Play.FreePair());
+		Play.Match();
 
 		GameSession.Play("click ButtonMenu", "wait 1", "click Menu.ButtonBoards", "wait 1", "click Item-001", "wait 1");
 		Assert.True(Play.Shows("message load board"));
@@ -229,7 +238,7 @@ public class PlayJobTests
 
 		int best = item.CompletedTime;
 		GameSession.Play("click Finished.ButtonRestart", "wait 2.5");
-		Play.Match(Play.FreePair());
+		Play.Match();
 		GameSession.Play("wait 5");
 		Play.PlayOut();
 		Assert.Equal(best, item.CompletedTime);
@@ -276,8 +285,8 @@ public class PlayJobTests
 	public void ShuffleDropsTheMatchedPairsAndDealsTheRestAgain()
 	{
 		Play.OpenBoard("Item-001");
-		Play.Match(Play.FreePair());
-		Play.Match(Play.FreePair());
+		Play.Match();
+		Play.Match();
 		GameSession.Play("wait 2", "click ButtonMenu", "wait 1", "click Menu.ButtonShuffle", "wait 2.5");
 		Assert.Empty(B.UndoList);
 		Assert.Equal(16, B.BoardList.Count);
