@@ -122,7 +122,7 @@ public class AssetDownloadManager : MonoBehaviour
                 {
                     string error = LoadingAssetBundleHD.error;
                     
-                    AssetBundleManager.UnloadAssetBundle(ListSpriteCollections[BundleIndex].Key);
+                    AssetBundleManager.UnloadAssetBundle(Globals.GetAssetBundleUrl(ListSpriteCollections[BundleIndex].Key, PlatformHD));
                     LoadingAssetBundleHD = null;
                     Resources.UnloadUnusedAssets();
                     
@@ -172,7 +172,7 @@ public class AssetDownloadManager : MonoBehaviour
                     }
                     
                     // Now unload and get ready for the next one.
-                    AssetBundleManager.UnloadAssetBundle(ListSpriteCollections[BundleIndex].Key);
+                    AssetBundleManager.UnloadAssetBundle(Globals.GetAssetBundleUrl(ListSpriteCollections[BundleIndex].Key, PlatformHD));
                     LoadingAssetBundleHD = null;
                     Resources.UnloadUnusedAssets();
                     

@@ -136,7 +136,7 @@ public class BackgroundItem : MonoBehaviour
         // 10 pixels still selects.
         float pixelToWorldRatio = SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
         
-        if (Mathf.Abs(positionDifference.x) < MOVE_LENGTH * pixelToWorldRatio)
+        if (Mathf.Abs(positionDifference.x) < MOVE_LENGTH / pixelToWorldRatio)
         {
             Globals.TheOptions.HasChangedBackgroundTileset = true;
             

@@ -367,6 +367,7 @@ public class Board : NorvitiaMonoBehaviour
 			{
 				trans.localPosition = trans.localPosition + new Vector3(gesture.DeltaMove.x * tk2dRatio, gesture.DeltaMove.y * tk2dRatio, 0);
 				ClampBoardPosition(trans.localPosition);
+				DidOtherGesture = true;
 			}
 		}
 
@@ -665,9 +666,9 @@ public class Board : NorvitiaMonoBehaviour
 			Tile tempTile = BoardList[i];
 			if(tempTile != null)
 			{
-				// Original types are wrapped onto smaller tilesets, and 0 is mapped to 1 because
-				// types start at 1. Types that wrap onto each other stay matchable together.
-				tempTile.TileType = tempTile.OriginalTileType % SceneMain.Instance.TheTileset.NumTiles;
+				// Original types (from 1) are wrapped onto smaller tilesets, and 0 is mapped to 1
+				// because types start at 1. Types that wrap onto each other stay matchable together.
+				tempTile.TileType = (tempTile.OriginalTileType - 1) % SceneMain.Instance.TheTileset.NumTiles + 1;
 				if(tempTile.TileType == 0)
 				{
 					tempTile.TileType = 1;

@@ -70,14 +70,15 @@ public class BoardItem : NorvitiaMonoBehaviour {
 	
 	/// <summary>
 	/// The item's own movement since press is compared with MOVE_LENGTH in screen pixels. The scale
-	/// converts camera units to pixels, so a list scroll does not count as a selection.
+	/// is pixels per camera unit, so dividing by it gives the limit in camera units, and a list
+	/// scroll does not count as a selection.
 	/// </summary>
 	void OnClick(tk2dUIItem theUIItem) {
 		Vector3 moveVector = theUIItem.transform.position - this.downPosition;
 		
 		float scale = SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
 		
-		if (Mathf.Abs(moveVector.y) < MOVE_LENGTH * scale) {
+		if (Mathf.Abs(moveVector.y) < MOVE_LENGTH / scale) {
 			SceneMain.Instance.TheBoardList.SelectedBoard(this, false);
 		}
 

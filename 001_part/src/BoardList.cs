@@ -176,6 +176,7 @@ public class BoardList : NorvitiaPanel {
 			if (this.UpsellItem != null && this.ListAllBoardItems.Contains(this.UpsellItem)) {
 				this.ListAllBoardItems.Remove(this.UpsellItem);
 				pool.Despawn(this.UpsellItem.trans);
+				this.UpsellItem = null;
 			}
 						
 			this.addedPremium = true;

@@ -300,10 +300,18 @@ public abstract class FacebookBehaviour : MonoBehaviour
 			currentPlayer.did = Globals.TheOptions.CurrentPlayerDID;
 		}
 		
-		// The merge runs only once per login, from whichever of the two handlers finishes second.
+		// The merge runs only once per login, from whichever of the two handlers finishes second;
+		// friends that failed to load take the joint retry instead.
 		if (this.hasMergedLists == false && this.friendsLoaded)
 		{
-			this.MergePlayerAndFriendsList();
+			if (this.friends == null)
+			{
+				this.JointPlayerFriendsErrorChecking(error);
+			}
+			else
+			{
+				this.MergePlayerAndFriendsList();
+			}
 		}
 	}
 	
@@ -514,15 +522,11 @@ public abstract class FacebookBehaviour : MonoBehaviour
 							}
 							
 						} else {
-							UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data field type (IV): " + pair3.Value.GetType () + ". Operation is not aborted.");
+							UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data field type (IV): " + (pair3.Value == null ? "null" : pair3.Value.GetType ().ToString()) + ". Operation is not aborted.");
 						}
 					}
 					
 					returnFriends[i].name = storedFirstName;
-					// Size is appended to the uid as text because the uid is a string. Lookups,
-					// merges and server uploads all use this altered uid, so the same step must
-					// apply everywhere uids are compared.
-					returnFriends[i].uid = returnFriends[i].uid + Size;
 					if (storedMiddleName.Length >= 1)
 					{
 						returnFriends[i].name += (" " + storedMiddleName);

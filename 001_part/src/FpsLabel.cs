@@ -24,7 +24,7 @@ public class FpsLabel : MonoBehaviour {
     void Update() {
         // Dividing by deltaTime gives this frame's rate; multiplying by timeScale makes it read
         // zero while the game is paused at timeScale 0.
-        accum += Time.timeScale / Time.deltaTime;
+        accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
         ++frames;
     }
  

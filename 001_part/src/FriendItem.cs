@@ -49,12 +49,12 @@ public class FriendItem : MonoBehaviour {
 	
 	void OnClick(tk2dUIItem theUIItem) {
 		Vector3 diff = theUIItem.transform.position - downPosition;
-		// Converts the world-unit threshold to screen pixels, so the 10-unit drag limit scales
-		// with the camera's resolution.
+		// Screen pixels per camera unit: dividing by it converts the 10-pixel drag limit to camera
+		// units, so it holds at any resolution.
 		float multi = SceneMain.Instance.CameraGame.pixelHeight/SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
 		// Only a press that moved less than MOVE_LENGTH vertically counts as a tap; a larger move
 		// is a scroll of the list.
-		if (Mathf.Abs(diff.y)<MOVE_LENGTH*multi) {
+		if (Mathf.Abs(diff.y)<MOVE_LENGTH/multi) {
 			SceneMain.Instance.TheFriendsBehaviour.ButtonInviteFriend(this);
 		}
 		didClickThisFrame = true;

@@ -365,12 +365,11 @@ public static class Globals
 	public static bool HasBelowIos5()
 	{
 		string OS = SystemInfo.operatingSystem;
-		// Substring matching means "iPhone OS 1" also matches later versions whose number starts
-		// with 1, such as 10.x.
-		bool result = OS.Contains("iPhone OS 1") 
-					|| OS.Contains("iPhone OS 2") 
-					|| OS.Contains("iPhone OS 3") 
-					|| OS.Contains("iPhone OS 4");
+		// Each version is matched with its dot, so "iPhone OS 1." does not match 10.x.
+		bool result = OS.Contains("iPhone OS 1.") 
+					|| OS.Contains("iPhone OS 2.") 
+					|| OS.Contains("iPhone OS 3.") 
+					|| OS.Contains("iPhone OS 4.");
 		
 		return result;
 	}
@@ -378,11 +377,11 @@ public static class Globals
 	public static bool HasBelowIos6()
 	{
 		string OS = SystemInfo.operatingSystem;
-		bool result = OS.Contains("iPhone OS 1") 
-					|| OS.Contains("iPhone OS 2") 
-					|| OS.Contains("iPhone OS 3") 
-					|| OS.Contains("iPhone OS 4")
-					|| OS.Contains("iPhone OS 5");
+		bool result = OS.Contains("iPhone OS 1.") 
+					|| OS.Contains("iPhone OS 2.") 
+					|| OS.Contains("iPhone OS 3.") 
+					|| OS.Contains("iPhone OS 4.")
+					|| OS.Contains("iPhone OS 5.");
 		
 		return result;
 	}

@@ -241,11 +241,11 @@ public class GoalManager
 			return false;
 
 
-		// Lower is better for time, but a stored 0 means no board has been timed yet, and 0 <=
-		// GoalValue would pass, so this relies on the completion path below setting a time first.
+		// Lower is better for time, but a stored 0 means no board has been timed yet, so it does
+		// not count.
 		if (g.GoalProgress == Goal.GOAL_PROGRESS.FASTEST_TIME_COMPLETED)
 		{
-			return g.GetGoalProgress() <= g.GoalValue;
+			return g.GetGoalProgress() > 0 && g.GetGoalProgress() <= g.GoalValue;
 		}
 		
 		return g.GetGoalProgress() >= g.GoalValue;

@@ -54,6 +54,7 @@ public class GuiAnchor : MonoBehaviour
 	public float tk2dTextMeshWordWrapSubtract;
 	public float tk2dTextMeshMaxWordWrap;
 	public Vector2 tk2dTextMeshPercentageDimensions = Vector2.one;
+	private Vector3 tk2dTextMeshOffset;
 	
 	private Transform trans
 	{
@@ -199,6 +200,10 @@ public class GuiAnchor : MonoBehaviour
 			{
 				visibleAreaLength = tk2dCamera.ScreenExtents.width - tk2dUIScrollableAreaVisibleAreaLengthSubtract;
 			}
+			else
+			{
+				visibleAreaLength = Mathf.Abs(tk2dCamera.ScreenExtents.height) - tk2dUIScrollableAreaVisibleAreaLengthSubtract;
+			}
 			tk2dUIScrollableArea.VisibleAreaLength = visibleAreaLength;
 		}
 		
@@ -222,11 +227,13 @@ public class GuiAnchor : MonoBehaviour
 		{
 			Vector2 dimensions = tk2dTextMesh.GetMeshDimensionsForString(tk2dTextMesh.text);
 			
-			Vector3 v = trans.localPosition;
-			
+			// The offset an earlier Setup added is taken off first, so it is not added again.
+			trans.localPosition -= tk2dTextMeshOffset;
 			UpdateTransform();
+			Vector3 v = trans.localPosition;
 			v.x += (int)(dimensions.x * tk2dTextMeshPercentageDimensions.x);
 			v.y += (int)( dimensions.y * tk2dTextMeshPercentageDimensions.y);
+			tk2dTextMeshOffset = v - trans.localPosition;
 			trans.localPosition = v;
 			
 			if (tk2dTextMeshUseWordWrap)

@@ -50,7 +50,7 @@ public class MusicPlayer : MonoBehaviour
 			// index.
 			if (Songs.GetUpperBound(0) != 0) {
 				CurrentIndex = GetRandomIndex();
-				// Loops forever if every unplayed slot is null.
+				// Loops forever if every slot is null.
 				while (PreviousSongs.Contains(CurrentIndex) || Songs[CurrentIndex] == null) {
 				    CurrentIndex = GetRandomIndex();
 				}
@@ -68,9 +68,9 @@ public class MusicPlayer : MonoBehaviour
 		}
 		
 		PreviousSongs.Add(CurrentIndex);
-		// Clears history once all but one song has played, so a fresh unplayed index always
-		// remains.
-		if ((PreviousSongs.Count - 1) >= Songs.GetUpperBound(0)) PreviousSongs = new List<int>(); // if we've played through all the songs at random we start over to avoid infinite loop
+		// Clears history once every song in a filled slot has played, so a fresh unplayed index
+		// always remains.
+		if (PreviousSongs.Count >= Songs.Count(song => song != null)) PreviousSongs = new List<int>(); // if we've played through all the songs at random we start over to avoid infinite loop
 		
 		// Advances for sequential mode; random mode overwrites it on the next call.
 		CurrentIndex++;

@@ -47,6 +47,7 @@ public class NorvitiaDownloadTexture : MonoBehaviour
 			{
 				Globals.Log("Error downloading image: " + url + ". Message: " + www.error);
 			}
+			www.Dispose();
 			yield break;
 		}
 		www.Dispose();

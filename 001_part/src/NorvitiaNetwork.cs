@@ -115,7 +115,7 @@ public class NorvitiaNetwork : MonoBehaviour
 				string theAlreadyShownPromoIds = PlayerPrefs.GetString(ALREADYSHOWN_KEY);
 				promoId = lines[0].ToLower();
 				
-				if (theAlreadyShownPromoIds.Contains(promoId) == false)
+				if ((theAlreadyShownPromoIds + "|").Contains("|" + promoId + "|") == false)
 				{
 					openUrl = lines[3];
 					if (CanShowMessageBox())

@@ -124,6 +124,11 @@ public abstract class NorvitiaPanel : NorvitiaMonoBehaviour
 		goTweenConfig.localPosition(new Vector3(pos_show.x, pos_show.y, thePanel.localPosition.z), false);
 		goTweenConfig.setEaseType(GoEaseType.SineOut);
 		goTweenConfig.onCompleteHandler = new Action<AbstractGoTween>(this.TweenFinishedShowPanel);
+		// A hide tween still running would deactivate the panel when it completes.
+		if (this.TweenPanel != null)
+		{
+			this.TweenPanel.destroy();
+		}
 		this.TweenPanel = Go.to(thePanel, PANEL_SHOW_TIME, goTweenConfig);
 		
 		// Only one panel per side is current; HidePanel clears the same slot.
@@ -148,6 +153,11 @@ public abstract class NorvitiaPanel : NorvitiaMonoBehaviour
 		goTweenConfig.localPosition(new Vector3(pos_hide.x, pos_hide.y, thePanel.localPosition.z), false);
 		goTweenConfig.setEaseType(GoEaseType.SineOut);
 		goTweenConfig.onCompleteHandler = new Action<AbstractGoTween>(this.TweenFinishedHidePanel);
+		// A show tween still running would hide the board when it completes.
+		if (this.TweenPanel != null)
+		{
+			this.TweenPanel.destroy();
+		}
 		this.TweenPanel = Go.to(thePanel, PANEL_HIDE_TIME, goTweenConfig);
 
 		if (isRightPanel)

@@ -132,7 +132,7 @@ public class OptionsBehaviour : NorvitiaPanel {
 
     void SoundOnScroll(tk2dUIScrollbar scrollbar) {
         Globals.TheOptions.SoundVolume = scrollbar.Value >= 0.05f ? scrollbar.Value : 0;
-        tk2dUIAudioManager.Instance.audioSrc.volume = scrollbar.Value;
+        tk2dUIAudioManager.Instance.audioSrc.volume = Globals.TheOptions.SoundVolume;
     }
     #endregion
 
@@ -182,7 +182,6 @@ public class OptionsBehaviour : NorvitiaPanel {
 
                 if (!Globals.IsPortalBuild() && Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork) {
                     AskBackgroundItem = background;
-                    SceneMain.Instance.IsDownloadingAssetBundleBackground = true;
                     SceneMain.Instance.TheMessageBoxBehaviour.Show(MessageBoxBehaviour.MSGBOX_TYPE.YES_NO, Globals.TextManager.GetText("background ask download"), Globals.TextManager.GetText("Yes"), Globals.TextManager.GetText("No"), "", MessageBoxBackgroundReply);
                     return;
                 }
@@ -206,6 +205,7 @@ public class OptionsBehaviour : NorvitiaPanel {
 
     public void MessageBoxBackgroundReply(MessageBoxBehaviour.MSGBOX_RESULT result) {
         if (result == MessageBoxBehaviour.MSGBOX_RESULT.CONFIRM) {
+            SceneMain.Instance.IsDownloadingAssetBundleBackground = true;
             SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.TextManager.GetText("background downloading"), "progress", true, true, null);
             StartDownloadingAssetBundleBackground(this.AskBackgroundItem);
             SceneMain.Instance.TheGameMenuBehaviour.ButtonClose();

@@ -547,13 +547,14 @@ public class NorvitiaSave
 	
 	public void DeleteKey(string key)
 	{
+		Globals.TheSavegame.ListSaveItems.RemoveAll(item => item.ID == key);
 		if (P31Prefs.hasKey(key))
 			P31Prefs.removeObjectForKey(key);
 	}
 	
 	private bool HasKey(string key)
 	{
-		return PlayerPrefs.HasKey(key);
+		return Globals.TheSavegame.GetSavegameItem(key, false) != null;
 	}
 	
 	private bool HasKeyiCloud(string key)
@@ -579,6 +580,7 @@ public class OnlineOptions
 	public static int showrating = 0;
 	
 	private static WWW www;
+	private static Coroutine waitForResponse;
 	
 	private static string url = "http://options.games.example/Mahjong/Options";
 
@@ -590,10 +592,13 @@ public class OnlineOptions
         form.AddField("Key", "YOUR_OPTIONS_KEY");
         form.AddField("Platform", (int)NorvitiaPlatform.platformType);
 
+		if (www != null)
+			www.Dispose();
 		www = new WWW(url, form);
         
-        SceneMain.Instance.StopCoroutine ("WaitForResponse");
-		SceneMain.Instance.StartCoroutine(WaitForResponse());
+        if (waitForResponse != null)
+            SceneMain.Instance.StopCoroutine (waitForResponse);
+		waitForResponse = SceneMain.Instance.StartCoroutine(WaitForResponse());
 	}
 	
 	private static IEnumerator WaitForResponse()
@@ -648,7 +653,7 @@ public class OnlineOptions
 			
 			string between = text.Substring(start, pos - start);
 			string between2 = between;
-			between = between.Substring(0, between.IndexOf("=")).Trim();
+			between = between.Substring(0, Math.Max(0, between.IndexOf("="))).Trim();
 			between2 = between2.Substring(between2.IndexOf("=") + 1).Trim();
 			
 			if (between != null && between.Length > 0 && between2 != null && between2.Length > 0)

@@ -45,6 +45,7 @@ public class SceneLoad : MonoBehaviour
 	private List<LogoPart> logoList = new List<LogoPart>();
 	private int logoIndex = 0;
 	private Texture2D currentLogo = null;
+	private WWW logoLoad = null;
 	
 	private kTimer fadeTimer = null;
 	
@@ -204,6 +205,12 @@ public class SceneLoad : MonoBehaviour
 			hasResetInput = true;
 		}
 		
+		if(logoLoad != null && logoLoad.isDone)
+		{
+			currentLogo = logoLoad.texture;
+			logoLoad = null;
+		}
+		
 		if(fadeTimer != null)
 		{
 			fadeTimer.Update();
@@ -234,9 +241,9 @@ public class SceneLoad : MonoBehaviour
 		else
 		{
 			LogoPart item = logoList[logoIndex];
-			// The load is not waited for, so the texture may not be ready when it is first drawn.
-			WWW www = new WWW("file:///" + item.imageFile);
-			currentLogo = www.texture;
+			// The texture is taken in Update once the load has finished.
+			logoLoad = new WWW("file:///" + item.imageFile);
+			currentLogo = null;
 			
 			fadeTimer = new kTimer();
 			fadeTimer.Start(new float[] { FADE_PHASE_1, FADE_PHASE_2, FADE_PHASE_3 });

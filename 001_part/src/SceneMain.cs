@@ -1184,7 +1184,7 @@ public class SceneMain : MonoBehaviour
             wasFullscreen = Screen.fullScreen;
 
             StopCoroutine("ThreadWaitFullscreen");
-            StartCoroutine(ThreadWaitFullscreen());
+            StartCoroutine("ThreadWaitFullscreen");
         }
     }
 

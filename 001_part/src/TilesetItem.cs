@@ -65,7 +65,7 @@ public class TilesetItem : MonoBehaviour
 		// Screen pixels per camera unit, so the threshold holds at any resolution.
 		float pixelScale						= (SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height);
 		
-		if(Mathf.Abs(TheVector.x) < MOVE_LENGTH * pixelScale)
+		if(Mathf.Abs(TheVector.x) < MOVE_LENGTH / pixelScale)
 		{
 			Globals.TheOptions.HasChangedBackgroundTileset	= true;
 			SceneMain.Instance.TheOptionsBehaviour.SelectedTileset(this);

@@ -275,7 +275,7 @@ public class UpgradeBehaviour : NorvitiaPanel
 		LabelWaiting.text = message;
 		LabelWaiting.maxChars = LabelWaiting.text.Length;
 		LabelWaiting.Commit();
-		TransformSpriteWaiting.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+		TransformSpriteWaiting.localRotation = Quaternion.identity;
 		RotatingWaiting = true;
 		PanelWaiting.SetActive(true);
 	}

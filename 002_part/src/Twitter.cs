@@ -139,16 +139,19 @@ public class Twitter
 					if( loginSuccededHandler != null )
 						loginSuccededHandler( responseParams["screen_name"] );
 
-					// Failure calls loginFailedHandler directly on the worker thread, not through
-					// the main-thread queue.
 					AbstractManager.getThreadingCallbackHelper().disableIfEmpty();
 				});
 			}
 			catch( Exception e )
 			{
-				// fail
-				if( loginFailedHandler != null )
-					loginFailedHandler( e.Message );
+				// fail, on the main thread as well
+				AbstractManager.getThreadingCallbackHelper().addActionToQueue( () =>
+				{
+					if( loginFailedHandler != null )
+						loginFailedHandler( e.Message );
+
+					AbstractManager.getThreadingCallbackHelper().disableIfEmpty();
+				});
 			}
 		} );
 	}

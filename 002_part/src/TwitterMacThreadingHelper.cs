@@ -32,12 +32,12 @@ public class TwitterMacThreadingHelper : MonoBehaviour
 
 	void Update()
 	{
-		// Actions run while the lock is held, so an action that queues another action inside
-		// Update will fail on the modified collection.
+		// Actions run while the lock is held; each is taken off the queue before it runs, so an
+		// action may queue another, which runs in the same pass.
 		lock( _actionQueue )
 		{
-			foreach( var action in _actionQueue )
-				action();
+			while( _actionQueue.Count > 0 )
+				_actionQueue.Dequeue()();
 
 			_actionQueue.Clear();
 		}

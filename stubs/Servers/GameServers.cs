@@ -213,7 +213,7 @@ public class GameServers
 		{
 			JsonObject row = new JsonObject();
 			foreach (string c in columns)
-				row[c] = c == "pic_square" ? "http://" + url.Host + "/" + u["uid"] + "/picture?type=square" : u[c].DeepClone();
+				row[c] = c == "pic_square" ? "http://" + url.Host + "/" + u["uid"] + "/picture?type=square" : u[c]?.DeepClone();
 			rows.Add(row);
 		}
 		return Text("200 OK", new JsonObject { ["data"] = rows }.ToJsonString(), "application/json");

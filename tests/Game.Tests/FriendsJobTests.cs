@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>Jobs 29 (Friends) and 30 (the Mac social plug-in's own GUI) on the Mac App Store build, with the servers stand-in.</summary>
 public class FriendsJobTests
 {
-	const string Ada = "100001256", Bram = "100002256", Cleo = "100003256";
+	const string Ada = "100001", Bram = "100002", Cleo = "100003";
 	/// <summary>The rows after the login: Ada, the player, has the star of the Facebook goal.</summary>
 	static readonly string[] Listed = { "1. Bram K. 7", "2. Ada 1", "2. Cleo 1" };
 	/// <summary>Menu → Friends again: the open panel closes and shows, which logs in again once registered.</summary>
@@ -133,6 +133,16 @@ public class FriendsJobTests
 	}
 
 	[Fact]
+	public void FriendsFailingBeforeThePlayerComesTakeTheLoginRetry()
+	{
+		OpenFriends(login: false);
+		typeof(FacebookBehaviour).GetMethod("EventFacebookFriendListFetched", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Fb, new object[] { "timed out", null });
+		Dictionary<string, object> me = new Dictionary<string, object> { ["uid"] = 100001.0, ["first_name"] = "Ada" };
+		string log = Logged(() => Fb.EventFacebookCurrentPlayerFetched(null, new Dictionary<string, object> { ["data"] = new List<object> { me } }));
+		Assert.Contains("Failed retrieving player/friends. Re-trying login once.", log);
+	}
+
+	[Fact]
 	public void PluginGuiCallsReachTheStandInAndItsEventsComeBackToTheListener()
 	{
 		OpenFriends(login: false);
@@ -153,6 +163,14 @@ public class FriendsJobTests
 
 		SocialStandIn_FailNext(1);
 		Assert.Contains("didFailToShareItemsEvent: The user cancelled sharing", Logged(() => GameSession.Play("click Share on Facebook (no login required)", "wait 0.2")));
+
+		// A queued action that queues another: each runs once.
+		TwitterMacThreadingHelper helper = Prime31.AbstractManager.getThreadingCallbackHelper();
+		int outer = 0, inner = 0;
+		helper.enabled = true;
+		helper.addActionToQueue(() => { outer++; helper.addActionToQueue(() => inner++); });
+		GameSession.Play("wait 0.2");
+		Assert.Equal((1, 1), (outer, inner));
 	}
 
 	[Fact]

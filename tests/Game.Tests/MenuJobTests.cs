@@ -106,6 +106,10 @@ public class MenuJobTests
 		Transform board = TheBoard.transform;
 		GameSession.Play("drag 500 380 120 80", "wait 0.5");
 		Assert.Equal(Vector3.zero, board.localPosition);
+		// A drag that starts and ends on a free tile pans; it selects nothing.
+		Vector3 free = Main.CameraGame.WorldToScreenPoint(TheBoard.MatchableList[0].TheBoxCollider.bounds.center);
+		GameSession.Play("drag " + (free.x - 4) + " " + free.y + " 8 0", "wait 0.5");
+		Assert.Null(TheBoard.SelectedTile);
 
 		GameSession.Play("wheel 0.5", "wait 0.5");
 		Assert.Equal(1.5f, board.localScale.x, 3);
@@ -233,6 +237,11 @@ public class MenuJobTests
 		Assert.Equal(Main.TheGameMenuBehaviour, Main.CurrentLeftPanel);
 		GameSession.Play("key Menu", "wait 1");
 		Assert.Null(Main.CurrentLeftPanel);
+
+		// A panel that gives way to another while it slides in, and is opened again at once, stays open.
+		GameSession.Play("key Escape", "wait 1", "click Menu.ButtonBoards", "wait 0.3", "click ButtonOptions", "wait 0.3", "click Menu.ButtonBoards", "wait 1");
+		Assert.Equal(Main.TheBoardList, Main.CurrentRightPanel);
+		Assert.True(Main.TheBoardList.GetPanelTransform().gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -258,8 +267,22 @@ public class MenuJobTests
 		GameSession.Play("wait 2", "click ButtonMenu", "wait 1");
 		string tiles = Tiles();
 		Vector3 menu = Main.GoButtonMenu.transform.position;
+		// An anchored label offset by half its width, free on both axes, and a vertical list.
+		GameObject go = new GameObject("AnchoredLabel");
+		tk2dTextMesh label = go.AddComponent<tk2dTextMesh>();
+		label.font = Main.FontNormal;
+		label.text = "Anchored";
+		GuiAnchor anchor = go.AddComponent<GuiAnchor>();
+		anchor.tk2dTextMesh = label;
+		anchor.tk2dTextMeshPercentageDimensions = new Vector2(-0.5f, 0f);
+		anchor.tk2dUIScrollableArea = go.AddComponent<tk2dUIScrollableArea>();
+		GameSession.Play("wait 1");
+		Vector3 placed = go.transform.localPosition;
+		Assert.NotEqual(0f, placed.x);
 		// The game takes the first size change after its start for the window settling and lays out from the second.
 		GameSession.Play("resize 1280 720", "wait 1", "resize 1600 900", "wait 1");
+		Assert.Equal(placed, go.transform.localPosition);
+		Assert.Equal(Main.tk2dCameraGame.ScreenExtents.height, anchor.tk2dUIScrollableArea.VisibleAreaLength);
 		Assert.Equal(Main.tk2dCameraGame.ScreenExtents.height + 10, SceneMain.POSITION_RIGHT_PANEL_HIDE.y);
 		Assert.NotEqual(menu.x, Main.GoButtonMenu.transform.position.x);
 		Assert.Equal(tiles, Tiles());

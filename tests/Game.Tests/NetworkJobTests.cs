@@ -107,6 +107,7 @@ public class NetworkJobTests
 		Assert.Contains("label LabelMessage: 1 / 1", GameSession.Show());
 		GameSession.Until(() => Box.IsActive);
 		Assert.Equal(Globals.TextManager.GetText("FINISHED DOWNLOADING HD"), Box.LabelMessage.text);
+		Assert.Empty(AssetBundleManager.AssetBundleWwws);
 		GameSession.Start("MacAppStore", keepSave: true);
 		Assert.Equal("4x", tk2dSystem.CurrentPlatform);
 		Assert.Equal(42, Globals.TheAssetDownloadManager.ListSpriteCollections[0].Data.inst.spriteDefinitions.Length);
@@ -126,6 +127,8 @@ public class NetworkJobTests
 		GameSession.Until(() => error != null);
 		Assert.StartsWith("404", error);
 		Assert.Equal("2x", tk2dSystem.CurrentPlatform);
+		// A retry through Setup asks again rather than getting the failed request back.
+		Assert.Empty(AssetBundleManager.AssetBundleWwws);
 	}
 
 	[Fact]

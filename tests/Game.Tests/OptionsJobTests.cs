@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static MenuJobTests;
@@ -94,6 +96,8 @@ public class OptionsJobTests
 		Assert.Equal("flags", Globals.TheOptions.Tileset);
 		Assert.Equal(Board.BOARD_STATE.PLAYING, TheBoard.BoardState);
 		Assert.Single(TheBoard.UndoList);
+		// Both sets hold 42 tiles: every tile keeps its type.
+		Assert.All(TheBoard.BoardList, t => Assert.Equal(t.OriginalTileType, t.TileType));
 		Assert.All(TheBoard.BoardList, t => Assert.Equal(Main.TheTileset.SpriteCollectionData.spriteDefinitions[0].name.Split('-')[0], t.SpriteTile.CurrentSprite.name.Split('-')[0]));
 		Assert.Equal(tiles.Count(c => c == ':'), Tiles().Count(c => c == ':'));
 	}
@@ -116,6 +120,8 @@ public class OptionsJobTests
 		Assert.Equal("ScBackground-01", Globals.TheOptions.Background);
 
 		Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		GameSession.Play("click ScBackground-07", "wait 1", "click ButtonCancel", "wait 1");
+		Assert.False(Main.IsDownloadingAssetBundleBackground);
 		GameSession.Play("click ScBackground-07", "wait 1");
 		Assert.Equal(Globals.TextManager.GetText("background ask download"), Message());
 		GameSession.Play("click ButtonConfirm", "wait 0.2");
@@ -183,6 +189,12 @@ public class OptionsJobTests
 		Assert.Equal(Globals.TheOptions.MusicVolume, music.TheAudioSource.volume);
 		GameSession.Play("wait " + (music.TheAudioSource.clip.length + 1));
 		Assert.Equal(music.Songs[(first + 1) % 3], music.TheAudioSource.clip);
+		// At random, with an empty slot, the list of played songs starts over once each song has had its turn.
+		music.PickRandomSong = true;
+		music.Songs = new[] { music.Songs[0], null, music.Songs[1] };
+		music.PreviousSongs.Clear();
+		MethodInfo next = typeof(MusicPlayer).GetMethod("PlayNextSong", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.True(Task.Run(() => { for (int i = 0; i < 3; i++) next.Invoke(music, null); }).Wait(5000));
 
 		List<AudioSource> used = new List<AudioSource>();
 		for (int i = 0; i < 3; i++)

@@ -127,6 +127,13 @@ public class PlatformJobTests
 		GameSession.Play("resume");
 		Assert.Equal(BoardList.NUM_RATE, SceneMain.Instance.TheBoardList.ListAllBoardItems.Count(b => b.BoardFile.StartsWith("rate/")));
 		Assert.True(Globals.TheOptions.DidRate);
+
+		// The Blackberry build's upsell row went with its premium boards: rating adds the rate boards after the rows, moving none.
+		GameSession.Start("Blackberry");
+		List<BoardItem> rows = SceneMain.Instance.TheBoardList.ListAllBoardItems.ToList();
+		Globals.TheOptions.DidRate = true;
+		SceneMain.Instance.TheBoardList.AddRateBoards(true);
+		Assert.Equal(rows, SceneMain.Instance.TheBoardList.ListAllBoardItems.Take(rows.Count));
 	}
 
 	[Fact]

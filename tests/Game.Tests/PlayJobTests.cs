@@ -165,6 +165,11 @@ public class PlayJobTests
 	{
 		Play.OpenBoardList();
 		BoardList list = SceneMain.Instance.TheBoardList;
+		// At two screen pixels a unit, a 12-pixel scroll of the list is no tap on its row.
+		GameSession.Play("resize 2048 1536", "wait 1");
+		Vector3 fourth = SceneMain.Instance.CameraGame.WorldToScreenPoint(list.ListCurrentBoardItems[3].transform.position);
+		GameSession.Play("drag " + fourth.x + " " + fourth.y + " 0 12", "wait 1", "resize 1024 768", "wait 1");
+		Assert.Null(list.CurrentBoardItem);
 		Assert.Equal(360, list.ListCurrentBoardItems.Count);
 		for (int i = 0; i < 360; i++)
 		{

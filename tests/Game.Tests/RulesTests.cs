@@ -44,6 +44,8 @@ public class GoalRulesTests
 	public void CompletedBoardsCountDailiesAndKeepTheFastestTime()
 	{
 		GoalManager goals = NewGoalManager();
+		// No board timed yet: the fastest time of 0 reaches no fast-gamer goal.
+		Assert.False(goals.CheckGoals());
 
 		goals.SetCompletedBoard(Board("daily/01", true, 100));
 		Assert.Equal(1, goals.NumCompletedDailyExclusivesInRow);

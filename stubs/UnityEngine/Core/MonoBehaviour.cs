@@ -24,6 +24,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
+		public void StopCoroutine(Coroutine routine) { routine.done = true; }
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
 	}
