@@ -458,9 +458,9 @@ public class Board : NorvitiaMonoBehaviour
 		if(allHits != null && allHits.Length != 0)
 		{
 			Tile nextSelectedTile = null;
-			Tile selectTile = null;
+			Tile lockedTile = null;
 			bool foundMatch = false;
-			bool foundSame = false;
+			bool foundLockedTile = false;
 			bool hasTileToSelect = false;
 			bool touchedTile = false;
 			
@@ -544,11 +544,11 @@ public class Board : NorvitiaMonoBehaviour
 						// look for an open tile behind it.
 						if(currentTile.State == Tile.TILE_STATE.LOCKED)
 						{
-							if(selectTile == null)
+							if(lockedTile == null)
 							{
-								selectTile = currentTile;
+								lockedTile = currentTile;
 							}
-							foundSame = true;
+							foundLockedTile = true;
 							continue;
 						}
 						
@@ -597,20 +597,20 @@ public class Board : NorvitiaMonoBehaviour
 				}
 			}
 
-			// This shakes only when every tile under the tap was locked. selectTile is always set
-			// whenever foundSame is true.
-			if(foundSame && !hasTileToSelect) // Shake all tiles that were locking the selectTile
+			// This shakes only when every tile under the tap was locked. lockedTile is always set
+			// whenever foundLockedTile is true.
+			if(foundLockedTile && !hasTileToSelect) // Shake all tiles that were locking the lockedTile
 			{
-				for (int i = 0; i < selectTile.ListBeingLockedBy.Count; i++)
+				for (int i = 0; i < lockedTile.ListBeingLockedBy.Count; i++)
 				{
-					Tile currentTile = selectTile.ListBeingLockedBy[i];
+					Tile currentTile = lockedTile.ListBeingLockedBy[i];
 					if(currentTile != null)
 					{
 						currentTile.CreateTweenShake();
 					}
 				}
 
-				selectTile.CreateTweenShake();
+				lockedTile.CreateTweenShake();
 			}
 
 			if(touchedTile)
@@ -1118,10 +1118,10 @@ public class Board : NorvitiaMonoBehaviour
 		if(!found) // We didn't find a match
 		{
 			var unmatchedTiles = new List<Tile>();
-			int[] pastTile = null;
-			int[] currentTile = null;
-			bool broken = true;
-			bool stupidBugOne = true;
+			int[] firstCell = null;
+			int[] secondCell = null;
+			bool allMatched = true;
+			bool allInTwoCells = true;
 			
 			// If no tiles can be change, and they aren't matched, then the board is unsolvable
 			for(int i = 0; i < BoardList.Count; i++)
@@ -1129,34 +1129,34 @@ public class Board : NorvitiaMonoBehaviour
 				var currentTileBoardList = BoardList[i];
 				if(currentTileBoardList != null && currentTileBoardList.State != Tile.TILE_STATE.MATCHED)
 				{
-					broken = false;
+					allMatched = false;
 					unmatchedTiles.Add(currentTileBoardList);
 
 					// The first two distinct grid cells (row and column, any layer) among the
 					// unmatched tiles are recorded, and each counter counts further tiles in that
-					// same cell. stupidBugOne drops to false as soon as a tile lies outside those
+					// same cell. allInTwoCells drops to false as soon as a tile lies outside those
 					// two cells.
-					if(pastTile == null)
+					if(firstCell == null)
 					{
-						pastTile = new int[] { currentTileBoardList.OriginalRow, currentTileBoardList.OriginalColumn, 0 };
+						firstCell = new int[] { currentTileBoardList.OriginalRow, currentTileBoardList.OriginalColumn, 0 };
 					}
-					else if(currentTile == null)
+					else if(secondCell == null)
 					{
-						currentTile = new int[] { currentTileBoardList.OriginalRow, currentTileBoardList.OriginalColumn, 0 };
+						secondCell = new int[] { currentTileBoardList.OriginalRow, currentTileBoardList.OriginalColumn, 0 };
 					}
 					else
 					{
-						if(pastTile[0] == currentTileBoardList.OriginalRow && pastTile[1] == currentTileBoardList.OriginalColumn)
+						if(firstCell[0] == currentTileBoardList.OriginalRow && firstCell[1] == currentTileBoardList.OriginalColumn)
 						{
-							pastTile[2]++;
+							firstCell[2]++;
 						}
-						else if(currentTile[0] == currentTileBoardList.OriginalRow && currentTile[1] == currentTileBoardList.OriginalColumn)
+						else if(secondCell[0] == currentTileBoardList.OriginalRow && secondCell[1] == currentTileBoardList.OriginalColumn)
 						{
-							currentTile[2]++;
+							secondCell[2]++;
 						}
 						else
 						{
-							stupidBugOne = false;
+							allInTwoCells = false;
 						}
 					}
 
@@ -1166,7 +1166,7 @@ public class Board : NorvitiaMonoBehaviour
 			// This catches two leftover tiles, or tiles split over two cells with unequal stack
 			// depths. In that case the tiles are laid out side by side on layer 0 and row 7, and
 			// the board is regenerated.
-			if(unmatchedTiles.Count == 2 || (pastTile != null && currentTile != null && stupidBugOne && pastTile[2] != currentTile[2]))
+			if(unmatchedTiles.Count == 2 || (firstCell != null && secondCell != null && allInTwoCells && firstCell[2] != secondCell[2]))
 			{
 				for(int i = 0; i < unmatchedTiles.Count; i++)
 				{
@@ -1192,7 +1192,7 @@ public class Board : NorvitiaMonoBehaviour
 				Shuffle(true); // Generate a new board, because this one is unsolvable
 				SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.TextManager.GetText("message unsolvable"), "slider-thumb", false, false, null);
 			}
-			else if(broken)
+			else if(allMatched)
 			{
 				FinishedBoard();
 			}
@@ -1287,20 +1287,20 @@ public class Board : NorvitiaMonoBehaviour
 		NumTilesInBoard = 0;
 		BoardList.Clear();
 		
-		for (int c = 0; c < NUM_LAYERS; c++)
+		for (int layer = 0; layer < NUM_LAYERS; layer++)
 		{
-			for (int r = 0; r < NUM_ROWS; r++)
+			for (int row = 0; row < NUM_ROWS; row++)
 			{
-				for (int t = 0; t < NUM_COLUMNS; t++)
+				for (int column = 0; column < NUM_COLUMNS; column++)
 				{
-					if(BoardTiles[c, r, t] != null)
+					if(BoardTiles[layer, row, column] != null)
 					{
-						BoardTiles[c, r, t].Reset();
-						if(BoardTiles[c, r, t].trans.gameObject.activeInHierarchy)
+						BoardTiles[layer, row, column].Reset();
+						if(BoardTiles[layer, row, column].trans.gameObject.activeInHierarchy)
 						{
-							PoolMain.Despawn(BoardTiles[c, r, t].trans);
+							PoolMain.Despawn(BoardTiles[layer, row, column].trans);
 						}
-						BoardTiles[c, r, t] = null;	
+						BoardTiles[layer, row, column] = null;	
 					}
 				}
 			}
@@ -1922,7 +1922,7 @@ public class Board : NorvitiaMonoBehaviour
 		return openTiles;
 	}
 	
-	public bool IsTileTypeSet(Tile theTile)
+	public bool IsTileInPlay(Tile theTile)
 	{
 		if(theTile == null)
 		{
@@ -2010,7 +2010,7 @@ public class Board : NorvitiaMonoBehaviour
 	{
 		// A negative row counts as empty. A row past the end is not guarded here. MATCHED and null
 		// cells do not block anything.
-		if(theRow >= 0 && IsTileTypeSet(BoardTiles[theLayer, theRow, theColumn]))
+		if(theRow >= 0 && IsTileInPlay(BoardTiles[theLayer, theRow, theColumn]))
 		{
 			// This records the lock in both directions. Hints and the shake-on-locked-tap read
 			// these lists, so they hold only after a CheckTileLocks pass with addToLockedList set.

@@ -576,9 +576,9 @@ public class BoardList : NorvitiaPanel {
 		
 		// list all
 		if (this.CurrentBoardItem != null) {
-			string theBoard = this.CurrentBoardItem.BoardFile;
+			string boardFile = this.CurrentBoardItem.BoardFile;
 			this.ButtonListAll();
-			this.SetCurrentBoard(theBoard);
+			this.SetCurrentBoard(boardFile);
 		}
 		
 		if (CurrentBoardItem == this.TutorialBoardItem) {

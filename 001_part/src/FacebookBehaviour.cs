@@ -443,16 +443,16 @@ public abstract class FacebookBehaviour : MonoBehaviour
 		
 		FacebookFriend[] returnFriends = null;
 		
-		foreach (KeyValuePair<string, object> pair1 in result as IDictionary<string, object>)
+		foreach (KeyValuePair<string, object> resultEntry in result as IDictionary<string, object>)
 		{
-			if (!(pair1.Value is IList<object>))
+			if (!(resultEntry.Value is IList<object>))
 			{
-				UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data type (II): " + pair1.Value.GetType ());
+				UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data type (II): " + resultEntry.Value.GetType ());
 				
 				return null;
 			}
 			
-			IList<object> dictArray = pair1.Value as IList<object>;
+			IList<object> dictArray = resultEntry.Value as IList<object>;
 			
 			if (isGettingCurrentPlayer) 
 			{
@@ -469,16 +469,16 @@ public abstract class FacebookBehaviour : MonoBehaviour
 			
 			int i = 0;
 			
-			foreach (object o2 in dictArray)
+			foreach (object row in dictArray)
 			{
-				if (!(o2 is IDictionary<string, object>))
+				if (!(row is IDictionary<string, object>))
 				{
-					UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data type (III): " + o2.GetType ());
+					UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data type (III): " + row.GetType ());
 					
 					return null;
 				}
 				
-				IDictionary<string, object> dictChild = o2 as IDictionary<string, object>;
+				IDictionary<string, object> dictChild = row as IDictionary<string, object>;
 				
 				// This guard never skips a row, since the array is always at least as long as the
 				// list.
@@ -489,40 +489,40 @@ public abstract class FacebookBehaviour : MonoBehaviour
 					String storedFirstName = String.Empty;
 					String storedMiddleName = String.Empty;
 					
-					foreach(KeyValuePair<string, object> pair3 in dictChild)
+					foreach(KeyValuePair<string, object> field in dictChild)
 					{
-						if (pair3.Value is String || pair3.Value is Double || pair3.Value is int || pair3.Value is float || pair3.Value is long)
+						if (field.Value is String || field.Value is Double || field.Value is int || field.Value is float || field.Value is long)
 						{
 							
-							switch(pair3.Key.ToString())
+							switch(field.Key.ToString())
 							{
 								case "first_name":
-									storedFirstName = pair3.Value.ToString();
+									storedFirstName = field.Value.ToString();
 									
 									break;
 									
 								case "middle_name":
-									storedMiddleName = pair3.Value.ToString();
+									storedMiddleName = field.Value.ToString();
 									
 									break;
 									
 								case "uid":
-									returnFriends[i].uid = pair3.Value.ToString();
+									returnFriends[i].uid = field.Value.ToString();
 									
 									break;
 									
 								case "pic_square" :
-									returnFriends[i].pic_square = pair3.Value.ToString();
+									returnFriends[i].pic_square = field.Value.ToString();
 									
 									break;
 									
 								default:
-									UnityEngine.Debug.Log("ParseFacebookUserInfo: Unknown field key: " + pair3.Key.ToString());
+									UnityEngine.Debug.Log("ParseFacebookUserInfo: Unknown field key: " + field.Key.ToString());
 									break;
 							}
 							
 						} else {
-							UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data field type (IV): " + (pair3.Value == null ? "null" : pair3.Value.GetType ().ToString()) + ". Operation is not aborted.");
+							UnityEngine.Debug.Log("ParseFacebookUserInfo: Received unknown data field type (IV): " + (field.Value == null ? "null" : field.Value.GetType ().ToString()) + ". Operation is not aborted.");
 						}
 					}
 					

@@ -51,10 +51,10 @@ public class FriendItem : MonoBehaviour {
 		Vector3 diff = theUIItem.transform.position - downPosition;
 		// Screen pixels per camera unit: dividing by it converts the 10-pixel drag limit to camera
 		// units, so it holds at any resolution.
-		float multi = SceneMain.Instance.CameraGame.pixelHeight/SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
+		float pixelScale = SceneMain.Instance.CameraGame.pixelHeight/SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
 		// Only a press that moved less than MOVE_LENGTH vertically counts as a tap; a larger move
 		// is a scroll of the list.
-		if (Mathf.Abs(diff.y)<MOVE_LENGTH/multi) {
+		if (Mathf.Abs(diff.y)<MOVE_LENGTH/pixelScale) {
 			SceneMain.Instance.TheFriendsBehaviour.ButtonInviteFriend(this);
 		}
 		didClickThisFrame = true;

@@ -146,8 +146,8 @@ public class FriendsBehaviour : NorvitiaPanel {
 		
 		ItemInviteFriend.SpriteStar.gameObject.SetActive(false);
 		
-		TextBehavior tt = ItemInviteFriend.LabelName.gameObject.AddComponent<TextBehavior>();
-		tt.TextID = "INVITE FRIEND";
+		TextBehavior inviteText = ItemInviteFriend.LabelName.gameObject.AddComponent<TextBehavior>();
+		inviteText.TextID = "INVITE FRIEND";
 		
 		ItemInviteFriend.gameObject.SetActive(false);
 	}

@@ -310,7 +310,7 @@ public static class Globals
 
 		// Only the casual portal build takes its base from AssetBundleManager.GetPath; every other
 		// build uses the online option URL.
-		bool debug = !IsPortalBuild();
+		bool useOnlineUrl = !IsPortalBuild();
 		
 		string tk2d = string.Empty;
 		string version = string.Empty;
@@ -336,7 +336,7 @@ public static class Globals
 		{
 			version = "-" + item.Version;
 		}
-		return (debug ? strAssetBundleUrl : AssetBundleManager.GetPath(false)) + platform + key + tk2d + version + ".unity3d";
+		return (useOnlineUrl ? strAssetBundleUrl : AssetBundleManager.GetPath(false)) + platform + key + tk2d + version + ".unity3d";
 	}
 	
 	public static bool HasBelowMountainLion()
@@ -564,20 +564,20 @@ public static class Globals
 		}
 		
 		if ( col is BoxCollider ){
-			BoxCollider b2 = (BoxCollider) col;
+			BoxCollider box = (BoxCollider) col;
 			// don't change z thickness of box collider
-			b.size = new Vector3( b.size.x, b.size.y, b2.size.z );
-		    b.center = new Vector3( b.center.x, b.center.y, b2.center.z );
+			b.size = new Vector3( b.size.x, b.size.y, box.size.z );
+		    b.center = new Vector3( b.center.x, b.center.y, box.center.z );
 		    
-			b2.size = b.size;
-			b2.center = b.center;
+			box.size = b.size;
+			box.center = b.center;
 		}
 		// A sphere is centred in the XY plane at z 0, with its radius set to half the larger of
 		// width and height. For example, 4 by 2 gives a radius of 2.
 		if ( col is SphereCollider ){
-			SphereCollider b2 = (SphereCollider)col;
-			b2.center = new Vector3( b.center.x, b.center.y, 0);
-			b2.radius = 0.5f * Mathf.Max(b.size.x, b.size.y);
+			SphereCollider sphere = (SphereCollider)col;
+			sphere.center = new Vector3( b.center.x, b.center.y, 0);
+			sphere.radius = 0.5f * Mathf.Max(b.size.x, b.size.y);
 		}			
 	}
 	
@@ -641,10 +641,10 @@ public static class Globals
 	/// </summary>
 	private static Bounds GetRendererBoundsInChildren( Transform root, HashSet<Transform> ignoreItems, Transform transform, bool includeAllChildren )
 	{
-		const float V = float.MaxValue;
+		const float MaxV = float.MaxValue;
 		const float MinV = float.MinValue;
 		Vector3 min = new Vector3(MinV, MinV, MinV);
-		Vector3 max = new Vector3(V, V, V);
+		Vector3 max = new Vector3(MaxV, MaxV, MaxV);
 		Vector3[] minMax = new Vector3[] { max, min };
 		GetRendererBoundsInChildren(root.worldToLocalMatrix, minMax, ignoreItems, transform, includeAllChildren);
 		

@@ -286,14 +286,14 @@ public class GoalManager
 					{
 						// we did not complete just the same board again
 						BoardItem PreviousCompletedBoard = SceneMain.Instance.TheBoardList.FindDailyExclusiveBoard(PreviousCompletedDailyExclusive);
-						BoardItem tempcurrent = SceneMain.Instance.TheBoardList.FindDailyExclusiveBoard(theBoard.BoardFile);
+						BoardItem currentBoard = SceneMain.Instance.TheBoardList.FindDailyExclusiveBoard(theBoard.BoardFile);
 						
 						bool succeeded = false;
-						if (PreviousCompletedBoard != null && tempcurrent != null)
+						if (PreviousCompletedBoard != null && currentBoard != null)
 						{
 							int previousindex = SceneMain.Instance.TheBoardList.GetDailyExclusiveBoardIndex(PreviousCompletedBoard);
-							int tempindex = SceneMain.Instance.TheBoardList.GetDailyExclusiveBoardIndex(tempcurrent);
-							if (previousindex != -1 && tempindex != -1)
+							int currentIndex = SceneMain.Instance.TheBoardList.GetDailyExclusiveBoardIndex(currentBoard);
+							if (previousindex != -1 && currentIndex != -1)
 							{
 								// A daily counts as in a row only if it directly follows the
 								// previous one in the daily list, with wrap-around. In a 7-item
@@ -304,7 +304,7 @@ public class GoalManager
 									previousindex = 0;
 								}
 								
-								if (previousindex == tempindex)
+								if (previousindex == currentIndex)
 								{
 									// this daily board is in a row
 									succeeded = true;

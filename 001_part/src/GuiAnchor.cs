@@ -256,18 +256,18 @@ public class GuiAnchor : MonoBehaviour
 			float currentScreenWidth = tk2dCamera.ScreenExtents.width * 1f;
 			float currentScreenHeight = tk2dCamera.ScreenExtents.height * 1f;
 			
-            Rect ancherTransform = new Rect(-(currentScreenWidth / 2f), 
+            Rect screenRect = new Rect(-(currentScreenWidth / 2f), 
 				currentScreenHeight / 2f, 
 				currentScreenWidth, 
 				-currentScreenHeight);
 			
-            float ancherTransformTop = ancherTransform.yMin;
-            float ancherTransformBottom = ancherTransform.yMax;
-            float ancherTransformMiddle = (ancherTransformBottom + ancherTransformTop) * 0.5f;
+            float screenTop = screenRect.yMin;
+            float screenBottom = screenRect.yMax;
+            float screenMiddle = (screenBottom + screenTop) * 0.5f;
 
-            float ancherTransformLeft = ancherTransform.xMin;
-            float ancherTransformRight = ancherTransform.xMax;
-            float ancherTransformCenter = (ancherTransformLeft + ancherTransformRight) * 0.5f;
+            float screenLeft = screenRect.xMin;
+            float screenRight = screenRect.xMax;
+            float screenCenter = (screenLeft + screenRight) * 0.5f;
 
             // Ok, we can apply the conversion.
 			Vector3 currentLocal = trans.localPosition;
@@ -278,13 +278,13 @@ public class GuiAnchor : MonoBehaviour
 			switch (anchorHorizontal)
 			{
 			case AnchorHorizontal.Left:
-				x = ancherTransformLeft;
+				x = screenLeft;
 				break;
 			case AnchorHorizontal.Center:
-				x = ancherTransformCenter;
+				x = screenCenter;
 				break;
 			case AnchorHorizontal.Right:
-				x = ancherTransformRight;
+				x = screenRight;
 				break;
 			case AnchorHorizontal.None:
 				x = currentLocal.x;
@@ -293,13 +293,13 @@ public class GuiAnchor : MonoBehaviour
 			switch (anchorVertical)
 			{
 			case AnchorVertical.Upper:
-				y = ancherTransformTop;
+				y = screenTop;
 				break;
 			case AnchorVertical.Middle:
-				y = ancherTransformMiddle;
+				y = screenMiddle;
 				break;
 			case AnchorVertical.Lower:
-				y = ancherTransformBottom;
+				y = screenBottom;
 				break;
 			case AnchorVertical.None:
 				y = currentLocal.y;
@@ -307,21 +307,21 @@ public class GuiAnchor : MonoBehaviour
 			}
 			target = new Vector3(x, y, currentLocal.z);
 			
-			Vector3 target2 = Vector3.zero;
+			Vector3 targetWithOffset = Vector3.zero;
 			if (anchorOffsetUsePercentage)
 			{
-				target2 = target + new Vector3((int)(anchorOffset.x * currentScreenWidth), (int)(anchorOffset.y * currentScreenHeight), 0);
+				targetWithOffset = target + new Vector3((int)(anchorOffset.x * currentScreenWidth), (int)(anchorOffset.y * currentScreenHeight), 0);
 			}
 			else
 			{
-				target2 = target + new Vector3(anchorOffset.x, anchorOffset.y, 0);
+				targetWithOffset = target + new Vector3(anchorOffset.x, anchorOffset.y, 0);
 			}
 
 			
 			Vector3 currentLocal2 = trans.localPosition;
-            if (currentLocal2 != target2)
+            if (currentLocal2 != targetWithOffset)
 			{
-            	trans.localPosition = target2;
+            	trans.localPosition = targetWithOffset;
             }
 		}
 	}

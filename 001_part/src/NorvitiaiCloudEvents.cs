@@ -25,7 +25,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
             // listen for iCloud events
             iCloudManager.keyValueStoreDidChangeEvent += keyValueStoreDidChangeEvent;
             iCloudManager.entitlementsMissingEvent += entitlementsMissingEvent;
-            iCloudManager.documentStoreUpdatedEvent += MacdocumentStoreUpdatedEvent;
+            iCloudManager.documentStoreUpdatedEvent += documentStoreUpdatedEvent;
         }
 	}
 
@@ -36,7 +36,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
         {
             iCloudManager.keyValueStoreDidChangeEvent -= keyValueStoreDidChangeEvent;
             iCloudManager.entitlementsMissingEvent -= entitlementsMissingEvent;
-            iCloudManager.documentStoreUpdatedEvent -= MacdocumentStoreUpdatedEvent;
+            iCloudManager.documentStoreUpdatedEvent -= documentStoreUpdatedEvent;
         }
 	}
 
@@ -87,7 +87,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
 		Debug.Log("entitlementsMissingEvent");
 	}
 
-    private void MacdocumentStoreUpdatedEvent(List<iCloudManager.iCloudDocument> files)
+    private void documentStoreUpdatedEvent(List<iCloudManager.iCloudDocument> files)
     {
     }
 }

@@ -88,12 +88,12 @@ public class OptionsBehaviour : NorvitiaPanel {
 
     public override void OnHide() {
         // Update the game
-        bool tempTest = Globals.TheOptions.DarkenLockedTiles;
+        bool wasDarkenLockedTiles = Globals.TheOptions.DarkenLockedTiles;
         Globals.TheOptions.DarkenLockedTiles = ToggleShadows.IsOn;
         Globals.TheOptions.ShowTime = ToggleTime.IsOn;
         Globals.TheSavegame.Save(true);
 
-        if (tempTest != Globals.TheOptions.DarkenLockedTiles) {
+        if (wasDarkenLockedTiles != Globals.TheOptions.DarkenLockedTiles) {
             SceneMain.Instance.TheBoard.UpdateTilesetStates();
         }
 
@@ -269,43 +269,43 @@ public class OptionsBehaviour : NorvitiaPanel {
     #region Language
 
     public void ButtonLanguage() {
-        Globals.GAME_LANGUAGE_TYPE gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH;
+        Globals.GAME_LANGUAGE_TYPE nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH;
         switch (Globals.GameLanguage) {
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_DANISH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ENGLISH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FINNISH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FINNISH;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FINNISH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FRENCH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FRENCH;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_FRENCH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_GERMAN;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_GERMAN;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_GERMAN:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ITALIAN;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ITALIAN;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_ITALIAN:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_JAPANESE;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_JAPANESE;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_JAPANESE:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_NORWEGIAN;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_NORWEGIAN;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_NORWEGIAN:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_BRAZIL_PORTUGUESE;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_BRAZIL_PORTUGUESE;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_BRAZIL_PORTUGUESE:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_AMERICAN_SPANISH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_AMERICAN_SPANISH;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_AMERICAN_SPANISH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_SWEDISH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_SWEDISH;
                 break;
             case Globals.GAME_LANGUAGE_TYPE.LANGUAGE_SWEDISH:
-                gameLanuage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_DANISH;
+                nextLanguage = Globals.GAME_LANGUAGE_TYPE.LANGUAGE_DANISH;
                 break;
         }
-        Globals.GameLanguage = gameLanuage;
+        Globals.GameLanguage = nextLanguage;
         Globals.TheOptions.Language = Globals.GetLanguageString();
         Globals.SetGameLanguage();
         Globals.TextManager.Refresh();

@@ -712,9 +712,9 @@ public class SceneMain : MonoBehaviour
     /// </summary>
     public void SetBackgroundScale()
     {
-        float t_Scale = tk2dCameraGame.ScreenExtents.height / SpriteBackground.CurrentSprite.GetBounds().size.y;
+        float scale = tk2dCameraGame.ScreenExtents.height / SpriteBackground.CurrentSprite.GetBounds().size.y;
 
-        SpriteBackground.scale = new Vector3(t_Scale, t_Scale, t_Scale);        
+        SpriteBackground.scale = new Vector3(scale, scale, scale);        
     }
     
     /// <summary>

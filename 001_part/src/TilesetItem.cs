@@ -60,12 +60,12 @@ public class TilesetItem : MonoBehaviour
 	private void OnClick(tk2dUIItem theUIItem)
 	{
 		// make sure we did not scroll
-		Vector3 TheVector						= theUIItem.transform.position - downPosition;
+		Vector3 diff						= theUIItem.transform.position - downPosition;
 
 		// Screen pixels per camera unit, so the threshold holds at any resolution.
 		float pixelScale						= (SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height);
 		
-		if(Mathf.Abs(TheVector.x) < MOVE_LENGTH / pixelScale)
+		if(Mathf.Abs(diff.x) < MOVE_LENGTH / pixelScale)
 		{
 			Globals.TheOptions.HasChangedBackgroundTileset	= true;
 			SceneMain.Instance.TheOptionsBehaviour.SelectedTileset(this);
