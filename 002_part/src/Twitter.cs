@@ -217,16 +217,16 @@ public class Twitter
 		{
 			// Existing query in the path means each parameter is joined with "&", e.g. "a?x=1"
 			// plus y gives "a?x=1&y=2".
-			var first = path.Contains( "?" );
+			var hasQuery = path.Contains( "?" );
 			foreach( var kv in parameters )
 			{
-				if( first == true )
+				if( hasQuery == true )
 					url.Append( "&" );
 				else
 					url.Append( "?" );
 
 				url.AppendFormat( "{0}={1}", OAuthManager.urlEncode( kv.Key ), OAuthManager.urlEncode( kv.Value ) );
-				first = true;
+				hasQuery = true;
 			}
 		}
 
