@@ -12,7 +12,7 @@ public class AssetBundleManager
 	public static WWW GetAssetBundle(string key, bool isOnline = true)
 	{
         string lcKey = key.ToLower();
-		if (AssetBundleWwws.ContainsKey(lcKey.ToLower()))
+		if (AssetBundleWwws.ContainsKey(lcKey))
 		{
 			return AssetBundleWwws[lcKey];
 		}
@@ -27,7 +27,7 @@ public class AssetBundleManager
         LoadAssetBundle lab = (LoadAssetBundle)go.AddComponent(typeof(LoadAssetBundle));
 		WWW www = lab.GetWww(path + key);
 		
-		AssetBundleWwws.Add(lcKey.ToLower(), www);
+		AssetBundleWwws.Add(lcKey, www);
 		return www;
 	}
 

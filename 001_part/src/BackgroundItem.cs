@@ -35,7 +35,7 @@ public class BackgroundItem : MonoBehaviour
         if (!Globals.IsPcBuild() && Globals.Is4x == true)
         {
             // On 4x non-PC builds every background except ScBackground-01 comes from a bundle.
-            if (Background != "ScBackground-01")
+            if (Background != Globals.OPTION_DEFAULT_BACKGROUND)
             {
                 IsAssetBundle = true;
             }

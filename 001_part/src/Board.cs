@@ -445,7 +445,7 @@ public class Board : NorvitiaMonoBehaviour
 	{
 		RaycastHit hit;
 		// Check if we're hitting a button first. If we are then don't bother checking for tile hits
-		if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, 1 << 8))
+		if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, 1 << Globals.UNITY_LAYER_GUI))
 		{
 			if(hit.collider.name != SceneMain.Instance.GoButtonMenu.name && hit.collider.name != SceneMain.Instance.GoButtonHint.name)		
 			{
@@ -533,7 +533,7 @@ public class Board : NorvitiaMonoBehaviour
 			{
 				var currentHit = allHitsList[i];
 				
-				if(currentHit.collider.tag == "Tile")
+				if(currentHit.collider.tag == Globals.UNITY_TAG_TILE)
 				{
 					Tile currentTile = currentHit.collider.gameObject.GetComponent<Tile>();
 					if(currentTile != null && currentTile.MatchAnimation == null) // Do not let first press on tiles that are matching
@@ -1078,7 +1078,7 @@ public class Board : NorvitiaMonoBehaviour
 			if(!temp.IsFlying)
 			{
 				temp.TileA.trans.parent = TransformUndoList;
-				temp.TileA.trans.localPosition = new Vector3(-16.0f, heightUpdate, 0);
+				temp.TileA.trans.localPosition = new Vector3(-UNDO_TILE_OFFSET, heightUpdate, 0);
 				temp.TileA.trans.localScale = theUndoScale;
 				temp.TileB.trans.parent = TransformUndoList;
 				temp.TileB.trans.localPosition = new Vector3(UNDO_TILE_OFFSET, heightUpdate, 0);

@@ -115,7 +115,7 @@ public class BoardItem : NorvitiaMonoBehaviour {
 	/// round-trip.
 	/// </summary>
 	public int GetSaveInt() {
-		return (this.CompletedStars[2] ? 1 : 0) * 100000000 + (this.CompletedStars[1] ? 1 : 0) * 10000000 + (this.CompletedStars[0] ? 1 : 0) * 1000000 + this.CompletedTime * 1;		
+		return (this.CompletedStars[2] ? 1 : 0) * 100000000 + (this.CompletedStars[1] ? 1 : 0) * 10000000 + (this.CompletedStars[0] ? 1 : 0) * 1000000 + this.CompletedTime;		
 	}
 	
 	/// <summary>

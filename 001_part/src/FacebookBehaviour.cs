@@ -79,8 +79,8 @@ public abstract class FacebookBehaviour : MonoBehaviour
 		if (this.checkInternetConnection) 
 		{
 			DragonConnection.CheckServerConnection (
-				new Action(this.EventInternetAvailable),
-				new Action<Boolean>(this.EventInternetUnavailable)
+				this.EventInternetAvailable,
+				this.EventInternetUnavailable
 			);	
 		} else {
 			this.EventInternetAvailable ();
@@ -285,15 +285,9 @@ public abstract class FacebookBehaviour : MonoBehaviour
 		}
 		
 		this.LoadStoredScoresForCurrentPlayer();
-		Boolean registerPlayer = false;
 		
 		// A stored id of -1 means the player has not registered with the score server yet.
 		if (Globals.TheOptions.CurrentPlayerDID == -1)
-		{
-			registerPlayer = true;
-		}
-		
-		if (registerPlayer) 
 		{
 			this.RegisterNewUser();
 		} else {
@@ -494,7 +488,7 @@ public abstract class FacebookBehaviour : MonoBehaviour
 						if (field.Value is String || field.Value is Double || field.Value is int || field.Value is float || field.Value is long)
 						{
 							
-							switch(field.Key.ToString())
+							switch(field.Key)
 							{
 								case "first_name":
 									storedFirstName = field.Value.ToString();
@@ -517,7 +511,7 @@ public abstract class FacebookBehaviour : MonoBehaviour
 									break;
 									
 								default:
-									UnityEngine.Debug.Log("ParseFacebookUserInfo: Unknown field key: " + field.Key.ToString());
+									UnityEngine.Debug.Log("ParseFacebookUserInfo: Unknown field key: " + field.Key);
 									break;
 							}
 							

@@ -130,7 +130,7 @@ public class FacebookBehaviourMacAppStore : FacebookBehaviour
 		{
 			this.userRequestedLogin = false;
 			
-			if (Application.loadedLevelName == "SceneMain" && SceneMain.Instance != null)
+			if (Application.loadedLevelName == Globals.SCENE_MAIN && SceneMain.Instance != null)
 			{
 				FacebookBehaviour.Instance.EventLoginSuccessfull();
 			}

@@ -122,7 +122,7 @@ public class FriendsBehaviour : NorvitiaPanel {
 		listReusable.Clear();
 		ShowItemInviteFriend(nextY);
 		
-		ScrollableArea.ContentLength = (ITEM_HEIGHT * (float)(FacebookBehaviour.Instance.friends.Length + (ItemInviteFriend != null?1:0))) + 47.0f; //47 px below
+		ScrollableArea.ContentLength = (ITEM_HEIGHT * (FacebookBehaviour.Instance.friends.Length + (ItemInviteFriend != null?1:0))) + 47.0f; //47 px below
 		ScrollableArea.VisibleAreaLength = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height - LIST_OFFSET;
 		Scrollbar.WITHOUT_SCROLLBAR_FIXED_SCROLL_WHEEL_PERCENT = 25.0f/ScrollableArea.ContentLength;
 	}

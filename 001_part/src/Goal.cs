@@ -59,7 +59,7 @@ public class Goal
 
 		// Outside SceneMain nothing is marked obtained, so the goal stays open and can be awarded
 		// on a later check.
-		if (Application.loadedLevelName == "SceneMain" && SceneMain.Instance != null)
+		if (Application.loadedLevelName == Globals.SCENE_MAIN && SceneMain.Instance != null)
 		{
 			SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.TextManager.GetText("goal completed", string.Empty) + "\n" + GetDescription(), "star-list-on", false, false, this);
 			Globals.ThePlatform.ReportAchievement(this, 100);

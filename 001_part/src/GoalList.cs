@@ -59,7 +59,7 @@ public class GoalList : NorvitiaPanel
 			// set background color
 			tempgoalitem.SpriteBackground.color = i % 2 == 0 ? ITEM_UNSELECTED_1 : ITEM_UNSELECTED_2;
 			// show only for even indices
-			tempgoalitem.SpriteBackground.gameObject.SetActive(i % 2 == 0 ? true : false);
+			tempgoalitem.SpriteBackground.gameObject.SetActive(i % 2 == 0);
 			
 			// set the goal description
 			tempgoalitem.LabelGoalDescription.text = theGoal.Description;

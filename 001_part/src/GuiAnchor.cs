@@ -253,8 +253,8 @@ public class GuiAnchor : MonoBehaviour
 	{
 		if (tk2dCamera != null && trans != null)
 		{
-			float currentScreenWidth = tk2dCamera.ScreenExtents.width * 1f;
-			float currentScreenHeight = tk2dCamera.ScreenExtents.height * 1f;
+			float currentScreenWidth = tk2dCamera.ScreenExtents.width;
+			float currentScreenHeight = tk2dCamera.ScreenExtents.height;
 			
             Rect screenRect = new Rect(-(currentScreenWidth / 2f), 
 				currentScreenHeight / 2f, 
@@ -318,8 +318,7 @@ public class GuiAnchor : MonoBehaviour
 			}
 
 			
-			Vector3 currentLocal2 = trans.localPosition;
-            if (currentLocal2 != targetWithOffset)
+            if (trans.localPosition != targetWithOffset)
 			{
             	trans.localPosition = targetWithOffset;
             }

@@ -89,8 +89,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 			case MSGBOX_TYPE.RATE :
 				// Number substituted for "#" in the rate text; the success message later assumes
 				// the same ten boards were added.
-				int ratePages = 10;
-				LabelMessageRate.text = Globals.TextManager.GetText("rate message").Replace("#", ratePages.ToString());
+				LabelMessageRate.text = Globals.TextManager.GetText("rate message").Replace("#", BoardList.NUM_RATE.ToString());
 				LabelMessageRate.maxChars = LabelMessageRate.text.Length;
 				LabelMessageRate.Commit();
 				
@@ -269,7 +268,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 				int upsell = SceneMain.Instance.TheBoardList.UpsellItem != null ? 1 : 0;
 				// Shows the range of the ten boards just added, e.g. 30 items with an upsell gives
 				// "19-28".
-				Show(MSGBOX_TYPE.OK, Globals.TextManager.GetText("rate successfull").Replace("#", string.Format("{0}-{1}", SceneMain.Instance.TheBoardList.ListAllBoardItems.Count - 10 - upsell, SceneMain.Instance.TheBoardList.ListAllBoardItems.Count - 1 - upsell)), Globals.TextManager.GetText("ok"), string.Empty, string.Empty, null);
+				Show(MSGBOX_TYPE.OK, Globals.TextManager.GetText("rate successfull").Replace("#", string.Format("{0}-{1}", SceneMain.Instance.TheBoardList.ListAllBoardItems.Count - BoardList.NUM_RATE - upsell, SceneMain.Instance.TheBoardList.ListAllBoardItems.Count - 1 - upsell)), Globals.TextManager.GetText("ok"), string.Empty, string.Empty, null);
 			}
 			else {
 				Globals.TheOptions.RateShow = true;

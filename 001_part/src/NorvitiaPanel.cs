@@ -123,7 +123,7 @@ public abstract class NorvitiaPanel : NorvitiaMonoBehaviour
 		GoTweenConfig goTweenConfig = new GoTweenConfig();
 		goTweenConfig.localPosition(new Vector3(pos_show.x, pos_show.y, thePanel.localPosition.z), false);
 		goTweenConfig.setEaseType(GoEaseType.SineOut);
-		goTweenConfig.onCompleteHandler = new Action<AbstractGoTween>(this.TweenFinishedShowPanel);
+		goTweenConfig.onCompleteHandler = this.TweenFinishedShowPanel;
 		// A hide tween still running would deactivate the panel when it completes.
 		if (this.TweenPanel != null)
 		{
@@ -152,7 +152,7 @@ public abstract class NorvitiaPanel : NorvitiaMonoBehaviour
 		GoTweenConfig goTweenConfig = new GoTweenConfig();
 		goTweenConfig.localPosition(new Vector3(pos_hide.x, pos_hide.y, thePanel.localPosition.z), false);
 		goTweenConfig.setEaseType(GoEaseType.SineOut);
-		goTweenConfig.onCompleteHandler = new Action<AbstractGoTween>(this.TweenFinishedHidePanel);
+		goTweenConfig.onCompleteHandler = this.TweenFinishedHidePanel;
 		// A show tween still running would hide the board when it completes.
 		if (this.TweenPanel != null)
 		{

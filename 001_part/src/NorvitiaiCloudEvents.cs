@@ -53,7 +53,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
         PlayerPrefs.SetString (saveIdentifier, P31Prefs.getString(saveIdentifier));
         
         // Outside SceneMain the load is only flagged through ScheduledCloudLoad.
-        if (Application.loadedLevelName == "SceneMain")
+        if (Application.loadedLevelName == Globals.SCENE_MAIN)
         {
             Globals.TheSavegame.Load(true);
         }
@@ -62,7 +62,7 @@ public class NorvitiaiCloudEvents : MonoBehaviour
             Globals.ScheduledCloudLoad = true;
         }
         
-        if (Application.loadedLevelName == "SceneMain" && SceneMain.Instance != null)
+        if (Application.loadedLevelName == Globals.SCENE_MAIN && SceneMain.Instance != null)
         {
             // The first sync after FirstCloudSync is set shows no popup and only clears the flag;
             // later syncs show "CLOUD SYNCED".

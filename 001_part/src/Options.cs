@@ -58,8 +58,8 @@ public class Options
 			if (ListStarsCount.Count == 0)
 			{
 				int oldStarsCount = value;
-				ListStarsCount.Add((int)(oldStarsCount / 2));
-				ListStarsCount.Add((int)(oldStarsCount / 2));
+				ListStarsCount.Add(oldStarsCount / 2);
+				ListStarsCount.Add(oldStarsCount / 2);
 				
 				if (oldStarsCount % 2 != 0)
 				{
@@ -68,9 +68,7 @@ public class Options
 			}
 			else
 			{
-				int totalStars = StarsCount;
-				int newStars = value;
-				ListStarsCount.Add(newStars - totalStars);
+				ListStarsCount.Add(value - StarsCount);
 				
 				if (ListStarsCount.Count > 20)
 				{
@@ -124,7 +122,7 @@ public class Options
 		SoundVolume = Globals.TheSavegame.save.GetFloat ("s.o.SoundVolume", DefaultSoundVolume);
 		DarkenLockedTiles = Globals.TheSavegame.save.GetBool("s.o.DarkenLockedTiles", true, checkIcloud);
 		ShowTime = Globals.TheSavegame.save.GetBool("s.o.ShowTime", false, checkIcloud);
-		Background = Globals.TheSavegame.save.GetString("s.o.Background", "ScBackground-01", checkIcloud);
+		Background = Globals.TheSavegame.save.GetString("s.o.Background", Globals.OPTION_DEFAULT_BACKGROUND, checkIcloud);
 		Tileset = Globals.TheSavegame.save.GetString("s.o.Tileset", "classic", checkIcloud);
 		RateAskCount = Globals.TheSavegame.save.GetInt("s.o.RateAskCount", 0, checkIcloud);
 		RateShow = Globals.TheSavegame.save.GetBool("s.o.RateShow", true, checkIcloud, false);

@@ -390,7 +390,7 @@ public class OptionsBehaviour : NorvitiaPanel {
         if (result == MessageBoxBehaviour.MSGBOX_RESULT.CONFIRM) {
 
             SceneMain.Instance.MakeScreenBlack();
-            Globals.TheOptions.Background = "ScBackground-01";
+            Globals.TheOptions.Background = Globals.OPTION_DEFAULT_BACKGROUND;
             Invoke("WaitAndQuit", 0.1f);
         }
     }

@@ -99,7 +99,7 @@ public class Savegame
 	{
 		if (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore)
 		{
-			string tempString = PlayerPrefs.GetString(checkCloud ? "c." + SAVE_KEY : SAVE_KEY,string.Empty);
+			string tempString = PlayerPrefs.GetString(checkCloud ? NorvitiaSave.CLOUD_PREFIX + SAVE_KEY : SAVE_KEY,string.Empty);
 			tempString = Norvitia.kEncryption.Decrypt(tempString, Savegame.ENCRYPT_KEY);
 			
 			ParseJson(tempString, checkCloud);
@@ -134,7 +134,7 @@ public class Savegame
 
 			if (Globals.HasBelowMountainLion() == false)
             {
-                P31Prefs.setString("c." + SAVE_KEY, tempString);
+                P31Prefs.setString(NorvitiaSave.CLOUD_PREFIX + SAVE_KEY, tempString);
             }
 		}
 		else
@@ -192,7 +192,7 @@ public class Savegame
 		if (Application.platform == RuntimePlatform.OSXEditor ||
 			Application.platform == RuntimePlatform.OSXPlayer)
 		{
-			if (Globals.PORTAL == "GameHouse" || Globals.PORTAL == "Oberon") 
+			if (Globals.PORTAL == Globals.PORTAL_GAMEHOUSE || Globals.PORTAL == Globals.PORTAL_OBERON) 
 				return GetApplicationSupportFolder();
 			else 
 				return GetSharedUserDataFolder();

@@ -55,7 +55,7 @@ public class SceneLoad : MonoBehaviour
 	{
 		// A second load of this scene, or running it inside SceneMain, does nothing, so global
 		// setup runs once.
-		if( Globals.HasRunInit || Application.loadedLevelName == "SceneMain")
+		if( Globals.HasRunInit || Application.loadedLevelName == Globals.SCENE_MAIN)
 		{
 			dontStart = true;
 			return;
@@ -67,17 +67,17 @@ public class SceneLoad : MonoBehaviour
 		// more uses 4x, everything else uses 2x.
 		if(CameraGame.pixelHeight == 320)
 		{
-			tk2dSystem.CurrentPlatform = "1x";
+			tk2dSystem.CurrentPlatform = Globals.TK2DSYSTEM_1X;
 		}
 		else if(CameraGame.pixelHeight >= 1080)
 		{
-			tk2dSystem.CurrentPlatform = "4x";
+			tk2dSystem.CurrentPlatform = Globals.TK2DSYSTEM_4X;
 			
 			Globals.Is4x = true;
 		}
 		else
 		{
-			tk2dSystem.CurrentPlatform = "2x";
+			tk2dSystem.CurrentPlatform = Globals.TK2DSYSTEM_2X;
 		}
 		
 		Globals.SetGameResolutionScale(CameraGame, tk2dCameraGame);
@@ -138,7 +138,7 @@ public class SceneLoad : MonoBehaviour
 	private void OnHdDownloadCompleted()
 	{
 		if(!dontStart && !isPortalBuild )
-			Application.LoadLevelAsync("SceneMain");
+			Application.LoadLevelAsync(Globals.SCENE_MAIN);
 		else if(isPortalBuild)
 			Invoke("NextLogo", 0.5f);
 		
@@ -236,7 +236,7 @@ public class SceneLoad : MonoBehaviour
 			fadeTimer = null;
 			currentLogo = null;
 		
-			Application.LoadLevelAsync("SceneMain");
+			Application.LoadLevelAsync(Globals.SCENE_MAIN);
 		}
 		else
 		{

@@ -239,7 +239,7 @@ public class SceneMain : MonoBehaviour
 
         SetupPositions();
 
-        if (tk2dSystem.CurrentPlatform == "4x")
+        if (tk2dSystem.CurrentPlatform == Globals.TK2DSYSTEM_4X)
         {
             FingerGestures.PixelDistanceScale = 0.5f;
         }
@@ -731,7 +731,7 @@ public class SceneMain : MonoBehaviour
         }
 
         bool isPcBuild =  Globals.IsPcBuild();
-        bool is4x = tk2dSystem.CurrentPlatform == "4x"; 
+        bool is4x = tk2dSystem.CurrentPlatform == Globals.TK2DSYSTEM_4X; 
 
         string theTileName = string.Empty;
 
