@@ -48,7 +48,7 @@ public class TextAndLanguageTests
 		ids.UnionWith(Globals.TheGoalManager.ListGoals.Select(g => "goal description " + g.TextID));
 		ids.UnionWith(new[] { "LANGUAGENAME", "Tap", "Click", "Pinch", "MouseWheel", "Swipe", "Drag" });
 		string root = Path.Combine(AppContext.BaseDirectory, "../../../../..");
-		foreach (string file in Directory.GetFiles(Path.Combine(root, "src"), "*.cs", SearchOption.AllDirectories).Concat(Directory.GetFiles(Path.Combine(root, "002_part/src"))))
+		foreach (string file in Directory.GetFiles(Path.Combine(root, "src"), "*.cs", SearchOption.AllDirectories))
 			foreach (Match call in Regex.Matches(File.ReadAllText(file), "GetText\\(\"([^\"]+)\"\\s*[,)]"))
 				ids.Add(call.Groups[1].Value);
 
